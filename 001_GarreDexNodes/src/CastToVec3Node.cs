@@ -1,0 +1,109 @@
+using System;
+using System.Collections.Generic;
+using Newtonsoft.Json.Linq;
+using GarreDex.Nodes.IO;
+using GarreDex.Nodes.FileIO;
+
+namespace GarreDex.Nodes
+{
+    /// <summary>
+    /// Converts a connected text value to an (x,y,z) vector, via the input's GetVector3, whenever
+    /// the output is read.
+    /// </summary>
+    public class CastToVec3Node: NodeBase, INodeBase
+    {
+        /// <summary>
+        /// Fixed class identity; NodeClassGuid parses it, so it must stay a valid GUID and must not
+        /// change once node files reference it.
+        /// </summary>
+        public static string NODE_GUID
+        {
+            get
+            {
+                return "c7b900e8-b952-49be-90bb-b2fabbd922bb";
+            }
+        }
+
+        public static string NODE_CLASS_NAME
+        {
+            get
+            {
+                return "Cast to (x,y,z)";
+            }
+        }
+
+        public override Guid NodeClassGuid
+        {
+            get
+            {
+                return Guid.Parse(NODE_GUID);
+            }
+        }
+
+        public override string NodeClassName
+        {
+            get
+            {
+                return NODE_CLASS_NAME;
+            }
+        }
+
+        /// <summary>
+        /// Declares one Vector3 input and one Vector3 output; MakeIO later narrows the input to
+        /// accept String only.
+        /// </summary>
+        static List<NodeFactory.VarType> m_InputTypes = new List<NodeFactory.VarType>()
+        {
+			(NodeFactory.VarType.Vector3)
+        };
+
+        static List<NodeFactory.VarType> m_OutputTypes = new List<NodeFactory.VarType>()
+        {
+            (NodeFactory.VarType.Vector3)
+        };
+
+        public static List<NodeFactory.VarType> InputTypes
+        {
+            get { return m_InputTypes; }
+        }
+
+        public static List<NodeFactory.VarType> OutputTypes
+        {
+            get { return m_OutputTypes; }
+        }
+
+        InputBase m_InputValue;
+        Vector3Output m_ResultOutput;
+
+        public CastToVec3Node(NodeTree nodeTree, Guid nodeInstanceGuid) : base(nodeTree, nodeInstanceGuid, null, m_InputTypes, m_OutputTypes, VarMode.notAVariable)
+        {
+
+        }
+
+        public CastToVec3Node(NodeTree nodeTree, Nodes.FileIO.NodeFile nodeFile, Nodes.FileIO.NodeFileEntry nodeFileEntry) : base(nodeTree, nodeFileEntry.Identity, nodeFileEntry, m_InputTypes, m_OutputTypes, VarMode.notAVariable)
+        {
+
+        }
+
+        /// <summary>
+        /// Relies on the base constructor having already built one input and one output from the
+        /// type lists, so index 0 is the only valid slot on each.
+        /// </summary>
+        protected override void MakeIO(NodeFileEntry nodeFileEntry)
+        {
+			m_InputValue = Inputs[0];
+			// Replaces the accepted types, so a Vector3 source can no longer connect here.
+			m_InputValue.CompatibleTypes = new List<NodeFactory.VarType> { NodeFactory.VarType.String };
+			m_InputValue.DisplayName = "input";
+
+			// The "as" cast gives null if the base built a different output class, and the next
+			// line would then throw.
+			m_ResultOutput = Outputs[0] as Vector3Output;
+			m_ResultOutput.DisplayName = "result";
+			// Binding a delegate means the conversion is redone on each read rather than cached.
+			m_ResultOutput.SetGetValueFunc(m_InputValue.GetVector3);
+		}
+
+    }
+
+}

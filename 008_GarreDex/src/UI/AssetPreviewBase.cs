@@ -1,0 +1,16 @@
+using CaldaLia.Processes;
+using GarreDex.Core.Components;
+using GarreDex.Core.Plugins;
+using GarreDex.Core.AssetManagment;
+using GarreDex.Core.Loaders;
+
+namespace GarreDex.UI
+{
+    /// <summary>
+    /// Base class for asset previews; the constructor is protected so only subclasses are created.
+    /// </summary>
+    public abstract class AssetPreviewBase
+    {
+        protected AssetPreviewBase() {}
+    }
+}
