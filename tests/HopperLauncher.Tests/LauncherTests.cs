@@ -1,0 +1,173 @@
+using System;
+using System.IO;
+using System.IO.Pipes;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using HopperLauncher;
+using Newtonsoft.Json;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace HopperLauncher.Tests
+{
+    // The launcher keeps its window, log and pipe server in statics, so every test shares one
+    // Launcher, started as Program.Main starts it: on its own UI thread (under Xvfb), whose Load
+    // runs Utility.Run.
+    public class LauncherTests
+    {
+        static readonly Launcher s_Launcher;
+        static readonly bool s_StartedOwnServer;
+
+        static LauncherTests()
+        {
+            var created = new ManualResetEventSlim();
+            var ui = new Thread(() =>
+            {
+                var launcher = new Launcher();
+                launcher.Load += (s, e) => created.Set();
+                Application.Run(launcher);
+            }) { IsBackground = true };
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.Start();
+            created.Wait(10000);
+            s_Launcher = Launcher.Instance;
+            WaitForLog("Server: waiting for client...");
+            s_StartedOwnServer = Count("No existing HopperLauncher found") > 0;
+        }
+
+        static string[] Log()
+        {
+            var queue = (System.Collections.Generic.Queue<string>)typeof(Launcher)
+                .GetField("m_LogQueue", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(s_Launcher);
+            lock (queue) return queue.ToArray();
+        }
+
+        static int Count(string text) => Log().Count(l => l.Contains(text));
+
+        // Waits until the log holds the text more often than `before` times.
+        static void WaitForLog(string text, int before = 0)
+        {
+            for (int i = 0; i < 100 && Count(text) <= before; i++) Thread.Sleep(50);
+            Assert.True(Count(text) > before, "log lacks: " + text);
+        }
+
+        static NamedPipeClientStream Connect()
+        {
+            var client = new NamedPipeClientStream(".", Program.PIPE_NAME, PipeDirection.InOut, PipeOptions.Asynchronous);
+            client.Connect(5000);
+            return client;
+        }
+
+        static void Send(Stream stream, string command, string data)
+        {
+            var payload = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(new { Id = Guid.NewGuid(), Command = command, Data = data }));
+            stream.Write(BitConverter.GetBytes(payload.Length), 0, 4);
+            stream.Write(payload, 0, payload.Length);
+            stream.Flush();
+        }
+
+        static Data.Request Receive(Stream stream)
+        {
+            var len = new byte[4];
+            for (int read = 0; read < 4;) read += stream.Read(len, read, 4 - read);
+            var payload = new byte[BitConverter.ToInt32(len, 0)];
+            for (int read = 0; read < payload.Length;) read += stream.Read(payload, read, payload.Length - read);
+            return JsonConvert.DeserializeObject<Data.Request>(Encoding.UTF8.GetString(payload));
+        }
+
+        [Fact]
+        public void L1_StartServesThePipeAndASecondStartForwardsItsArgs()
+        {
+            Assert.True(s_StartedOwnServer);
+            var disconnects = Count("Portal Hopper disconnected");
+
+            using (var viewer = Connect())
+            {
+                var registrations = Count("Received command: CMD_REGISTER_HOPPER");
+                Send(viewer, Program.CMD_REGISTER_HOPPER, null);
+                WaitForLog("Received command: CMD_REGISTER_HOPPER", registrations);
+
+                // A second launcher finds the server, hands it its command line as CMD_RUN_WITH_ARGS
+                // and exits; the server passes it on to the viewer.
+                var second = System.Diagnostics.Process.Start("mono", $"\"{new Uri(typeof(Launcher).Assembly.CodeBase).LocalPath}\" \"file:///a b.vrml\"");
+                var forwarded = Receive(viewer);
+                Assert.Equal(Program.CMD_OPEN_VRML, forwarded.Command);
+                Assert.Equal("\"file:///a b.vrml\"", forwarded.Data);
+                Assert.True(second.WaitForExit(20000));
+            }
+            WaitForLog("Portal Hopper disconnected", disconnects);
+        }
+
+        [Fact]
+        public void L2_RunHopperStartsTheRegistryCommandWithTheArgument()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "hopper launcher " + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            var script = Path.Combine(dir, "viewer.sh");
+            var output = Path.Combine(dir, "args.txt");
+            File.WriteAllText(script, $"#!/bin/sh\nfor a in \"$@\"; do echo \"$a\" >> '{output}'; done\n");
+            System.Diagnostics.Process.Start("chmod", $"+x \"{script}\"").WaitForExit();
+
+            var root = Microsoft.Win32.Registry.ClassesRoot;
+            var previous = root.OpenSubKey(@"hopper\cmd_x")?.GetValue(null);
+            try
+            {
+                root.CreateSubKey(@"hopper\cmd_x").SetValue(null, $"\"{script}\" --url %1");
+                Assert.True(Registry.RunHopper("file:///a b.vrml"));
+                for (int i = 0; i < 100 && !File.Exists(output); i++) Thread.Sleep(50);
+                Thread.Sleep(200);
+                Assert.Equal(new[] { "--url", "file:///a b.vrml" }, File.ReadAllLines(output));
+
+                root.DeleteSubKeyTree("hopper");
+                Assert.False(Registry.RunHopper("x"));
+                Assert.Contains(Log(), l => l.Contains("Registry value not found"));
+            }
+            finally
+            {
+                if (previous != null) root.CreateSubKey(@"hopper\cmd_x").SetValue(null, previous);
+                Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
+        public void L3_PipeCommandsReachTheRegisteredViewer()
+        {
+            var disconnects = Count("Portal Hopper disconnected");
+            using (var viewer = Connect())
+            {
+                var registrations = Count("Received command: CMD_REGISTER_HOPPER");
+                Send(viewer, Program.CMD_REGISTER_HOPPER, null);
+                WaitForLog("Received command: CMD_REGISTER_HOPPER", registrations);
+                using (var other = Connect())
+                {
+                    Send(other, Program.CMD_RUN_WITH_ARGS, "x");
+                    var request = Receive(viewer);
+                    Assert.Equal(Program.CMD_OPEN_VRML, request.Command);
+                    Assert.Equal("x", request.Data);
+
+                    Send(other, "CMD_NONSENSE", null);
+                    WaitForLog("Server: Unknown command: CMD_NONSENSE");
+                }
+            }
+            WaitForLog("Portal Hopper disconnected", disconnects);
+        }
+
+        [Fact]
+        public void L4_LogKeepsTheLast100LinesAndClearLogEmptiesIt()
+        {
+            for (int i = 0; i < 150; i++) s_Launcher.LogMessage("line " + i);
+            var log = Log();
+            Assert.Equal(100, log.Length);
+            Assert.EndsWith("line 50", log[0]);
+            Assert.EndsWith("line 149", log[99]);
+
+            var clear = (Button)typeof(Launcher).GetField("clearButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(s_Launcher);
+            s_Launcher.Invoke(new Action(clear.PerformClick));
+            Assert.Empty(Log());
+        }
+    }
+}
