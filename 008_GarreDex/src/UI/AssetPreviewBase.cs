@@ -2,7 +2,6 @@ using CaldaLia.Processes;
 using GarreDex.Core.Components;
 using GarreDex.Core.Plugins;
 using GarreDex.Core.AssetManagment;
-using GarreDex.Core.Loaders;
 
 namespace GarreDex.UI
 {

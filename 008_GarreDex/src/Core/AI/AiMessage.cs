@@ -228,9 +228,8 @@ namespace GarreDex.Core.AI
         
         public void AddImageUrl(string url, string imageFormat)
         {
-            // The url text goes through Base64 decoding, so a normal url throws FormatException
-            // here.
-            Content.Add(new BinaryContent(BinaryStorageType.Url, "image/" + imageFormat, url));
+            // The url text itself is stored as the content's bytes.
+            Content.Add(new BinaryContent(BinaryStorageType.Url, "image/" + imageFormat, System.Text.Encoding.UTF8.GetBytes(url)));
         } 
         
         /// <summary>

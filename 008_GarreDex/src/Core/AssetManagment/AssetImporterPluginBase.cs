@@ -11,7 +11,7 @@ namespace GarreDex.Core.AssetManagment
     /// <summary>
     /// Base class shared by all asset importer plugins
     /// </summary>
-    public abstract class AssetImporterPluginBase : PluginBase, IAssetImporter
+    public abstract class AssetImporterPluginBase : PluginBase, Plugins.IAssetImporter
     {
         //Localization keys
         private const string ASSET_TYPE_LABEL_KEY = "ASSET_IMPORTER_BASE_ASSET_TYPE_LABEL";

@@ -3,10 +3,10 @@ using System;
 namespace GarreDex.Core.AssetManagment
 {
     /// <summary>
-    /// Flag values can be combined with bitwise OR; every value is a single bit within a byte.
+    /// Flag values can be combined with bitwise OR; every value is a single bit.
     /// </summary>
     [Flags]
-    public enum AssetTypeSettings : byte
+    public enum AssetTypeSettings : ushort
     {
         /// <summary>
         /// Zero means no flag is set, so testing HasFlag(Nothing) is always true.
@@ -18,5 +18,9 @@ namespace GarreDex.Core.AssetManagment
         Placable                      = 0b00001000, // Used to indicate that the asset can add/change some aspect of object on which placed. Just some visual change at first.
         Appliable                     = 0b00010000, // Used to indicate that the asset can add/change some aspect of object on which applied.
         AppliableViaSpecialFeature    = 0b00100000, // Used to indicate that the asset can be set via something like a menu and is used in that way
+        Slot                          = 0b01000000,
+        HardwareSize                  = 0b10000000,
+        BasicSettings                 = 0b100000000,
+        ContainerAsset                = 0b1000000000,
     }
 }

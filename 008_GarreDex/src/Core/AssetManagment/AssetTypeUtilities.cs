@@ -32,7 +32,7 @@ namespace GarreDex.Core.AssetManagment
         {
             m_SettingsByAssetType = new Dictionary<AssetTypes, AssetTypeSettings>
             {
-                { AssetTypes.Undefined, AssetTypeSettings.None },
+                { AssetTypes.Undefined, AssetTypeSettings.Nothing },
                 { AssetTypes.Model3d, AssetTypeSettings.HardwareSize | AssetTypeSettings.Placable },
                 { AssetTypes.Image, AssetTypeSettings.HardwareSize | AssetTypeSettings.Placable },
                 { AssetTypes.ImageSequence, AssetTypeSettings.HardwareSize | AssetTypeSettings.Placable },

@@ -22,6 +22,12 @@ namespace GarreDex.Core.AssetManagment
         Avatar = 11,
         Prototype = 12,
         UnityBundle = 13,
+        Toggle = 14,
+        AvatarBody = 15,
+        AvatarMask = 16,
+        AvatarAnimation = 17,
+        AssetTemplateModel = 18,
+        AssetContainer = 19,
         
         
         Image = 50, //50-79 reserved for File-Types
@@ -32,6 +38,7 @@ namespace GarreDex.Core.AssetManagment
         ImageSequence = 55,
 
         Material = 80, //80-119 Unity Assets (not stored in AssetBundle)
+        ProceduralMaterial = 81,
         
         
         /// <summary>

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Runtime.Serialization;
 using Newtonsoft.Json;
 using UnityEngine;
-using UnityEngine.Playables;
 using UnityEngine.Rendering;
 using UnityEngine.XR.Interaction.Toolkit.Interactables;
 using UnityEngine.XR.Interaction.Toolkit.Locomotion.Teleportation;
@@ -258,6 +257,7 @@ namespace GarreDex.Core.Components
         public virtual void ChangeHasShadow(bool value)
         {
             if (m_MeshRenderer == null) return;
+            SubData.m_HasShadow = value;
             m_MeshRenderer.shadowCastingMode = value ? ShadowCastingMode.On : ShadowCastingMode.Off;
         }
         

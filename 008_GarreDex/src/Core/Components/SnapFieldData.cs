@@ -8,8 +8,6 @@ using UnityEngine;
 using UnityEngine.XR.Interaction.Toolkit.Interactables;
 using GarreDex.Core.AssetManagment;
 using GarreDex.Core.Misc;
-using GarreDex.Shared.Models;
-using GarreDex.Shared.Types;
 using JsonPropertyAttribute = Newtonsoft.Json.JsonPropertyAttribute;
 
 namespace GarreDex.Core.Components
@@ -431,7 +429,7 @@ namespace GarreDex.Core.Components
                     for (var sceneIndex = 0; sceneIndex < gltfImport.SceneCount; sceneIndex++)
                         await gltfImport.InstantiateSceneAsync(go.transform, sceneIndex);
                     
-                    go.AdjustInstantiatedGltfImport();
+                    Model3DHelper.AdjustInstantiatedGltfImport(go);
 
                     // The preview is taken as the last child of the zone, the holder just attached
                     // above.

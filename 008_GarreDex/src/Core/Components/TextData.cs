@@ -44,19 +44,18 @@ namespace GarreDex.Core.Components
                 return m_TextLibrary["key"][0];
             }
 
-            // The value is a CSV column index, but it is used here to index the row list, whose
-            // order follows m_Languages.
+            // The row list's order follows m_Languages.
             int i = GetLanguageIndex();
             string text = m_TextLibrary[key][i];
-            if (string.IsNullOrEmpty(text))
+            int english = m_Languages.FindIndex(x => x.Key == "english");
+            if (string.IsNullOrEmpty(text) && english >= 0)
             {
-                // An empty cell falls back to the row keyed "english", and then to the row keyed
-                // "key".
-                text = m_TextLibrary["english"][i];
+                // An empty cell falls back to the english column, and then to the key column.
+                text = m_TextLibrary[key][english];
             }
             if (string.IsNullOrEmpty(text))
             {
-                text = m_TextLibrary["key"][i];
+                text = m_TextLibrary[key][m_Languages.FindIndex(x => x.Key == "key")];
             }
             if(string.IsNullOrEmpty(text))
             {
@@ -78,16 +77,13 @@ namespace GarreDex.Core.Components
             using (var reader = new StringReader(value))
             using (var csv = new CsvReader(reader,config, false))
             {
-                // Taken before any headers are read, so m_Languages is still empty and this is
-                // always 0, the first column.
-                int keyIndex = GetLanguageIndex();
                 while (csv.Read())
                 {
                     if (checkHeader)
                     {
                         if (sentHeader)
                         {
-                            GetEntries(csv, keyIndex);
+                            GetEntries(csv, m_Languages.Find(x => x.Key == "key").Index);
                         }
                         else
                         {
@@ -190,11 +186,11 @@ namespace GarreDex.Core.Components
         private int GetLanguageIndex()
         {
             SystemLanguage systemLanguage = Application.systemLanguage;
-            foreach (var language in m_Languages)
+            for (int i = 0; i < m_Languages.Count; i++)
             {
-                if (language.Key == systemLanguage.ToString().ToLower())
+                if (m_Languages[i].Key == systemLanguage.ToString().ToLower())
                 {
-                    return language.Index;
+                    return i;
                 }
             }
             // When the system language has no column, the first column is used.

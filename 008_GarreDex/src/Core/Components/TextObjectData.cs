@@ -7,8 +7,6 @@ using TMPro;
 using UnityEngine;
 using GarreDex.Core.AssetManagment;
 using UnityEngine.UI;
-using GarreDex.Core.Events;
-using GarreDex.Outputs;
 using GarreDex.Signals;
 
 namespace GarreDex.Core.Components

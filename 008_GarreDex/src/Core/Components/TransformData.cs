@@ -3,7 +3,7 @@ using System.Runtime.Serialization;
 using Unity.Mathematics;
 using UnityEngine;
 using GarreDex.Signals;
-using static DataComponentBase;
+using static GarreDex.Core.Components.DataComponentBase;
 
 namespace GarreDex.Core.Components
 {

@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.Rendering;
 using GarreDex.Core.AssetManagment;
 using GarreDex.Signals;
-using static DataComponentBase;
+using static GarreDex.Core.Components.DataComponentBase;
 using float3 = Unity.Mathematics.float3;
 
 namespace GarreDex.Core.Components

@@ -6,16 +6,8 @@ using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.Video;
 using UnityEngine.XR.Interaction.Toolkit;
-using GarreDex.Comparer;
 using GarreDex.Core.AssetManagment;
-using GarreDex.Events;
-using GarreDex.Processes.EventMessages;
-using GarreDex.Processes.EventReceivers;
-using GarreDex.Shared.Models;
 using GarreDex.Signals;
-using GarreDex.UI.GraphNodes;
-using GarreDex.UI.PopupWindows;
-using GarreDex.Utils;
 
 namespace GarreDex.Core.Components
 {

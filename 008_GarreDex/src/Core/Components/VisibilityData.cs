@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
-using GarreDex.Events;
 using GarreDex.Signals;
 
 namespace GarreDex.Core.Components

@@ -925,16 +925,16 @@ namespace GarreDex.Core.Components
             gameObject.transform.parent = base.transform.parent;
 
             var identifierData = GetComponent<ObjectIdentifierData>();
-            identifierData.Copy(gameObject);
+            identifierData.Copy<ObjectIdentifierData>(gameObject);
 
             var visibilityData = GetComponent<VisibilityData>();
-            visibilityData.Copy(gameObject);
+            visibilityData.Copy<VisibilityData>(gameObject);
 
             var transformData = GetComponent<TransformData>();
-            transformData.Copy(gameObject);
+            transformData.Copy<TransformData>(gameObject);
 
             var visualObjectData = GetComponent<VisualObjectData>();
-            visualObjectData.Copy(gameObject);
+            visualObjectData.Copy<VisualObjectData>(gameObject);
 
             foreach (Transform child in transform)
             {

@@ -62,9 +62,9 @@ namespace GarreDex.Core.Misc
                 return null;
             }
 
-            // The fmt chunk size at offset 16 plus 20 skips the header up to the data: 16 + 20 =
-            // 36. The 8 bytes of the data chunk header are then read as samples.
-            long dataStartOffset = (long)BitConverter.ToInt32(wavFile, 16) + 20;
+            // The fmt chunk size at offset 16 plus 28 skips the header and the data chunk header:
+            // 16 + 28 = 44.
+            long dataStartOffset = (long)BitConverter.ToInt32(wavFile, 16) + 28;
             if (dataStartOffset < 0 || dataStartOffset > wavFile.Length)
             {
                 return null;

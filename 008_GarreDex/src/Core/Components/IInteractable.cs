@@ -1,0 +1,6 @@
+namespace GarreDex.Core.Components
+{
+    public interface IInteractable
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace GarreDex.Core.Licensing
+{
+    public interface ILicenseManager
+    {
+    }
+}

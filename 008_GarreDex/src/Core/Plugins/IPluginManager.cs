@@ -1,0 +1,6 @@
+namespace GarreDex.Core.Plugins
+{
+    public interface IPluginManager
+    {
+    }
+}

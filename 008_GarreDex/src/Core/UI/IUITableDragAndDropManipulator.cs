@@ -1,0 +1,6 @@
+namespace GarreDex.Core.UI
+{
+    public interface IUITableDragAndDropManipulator
+    {
+    }
+}

@@ -1,0 +1,7 @@
+public interface IUITable
+{
+    enum Selectability
+    {
+        None,
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine.UIElements;
+
+public interface IUIWindowElement
+{
+    VisualElement Window { get; }
+}

@@ -1,0 +1,6 @@
+namespace GarreDex.UI
+{
+    public interface IUIVector3Slider
+    {
+    }
+}

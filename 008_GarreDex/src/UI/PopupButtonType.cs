@@ -1,0 +1,7 @@
+namespace GarreDex.UI
+{
+    public enum PopupButtonType
+    {
+        Secondary,
+    }
+}
