@@ -11,9 +11,6 @@ using UnityEngine;
 
 using GarreDex.Core.Components;
 
-using com.caldalia.relayScripts.ProcessExecution;
-using com.caldalia.relayScripts.VarAccess.DTOs;
-
 namespace GarreDex.Nodes
 {
     /// <summary>

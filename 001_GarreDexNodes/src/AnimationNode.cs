@@ -9,8 +9,6 @@ using UnityEngine;
 
 using Newtonsoft.Json;
 using GarreDex.Core.Components;
-using com.caldalia.relayScripts.VarAccess.DataStorage;
-using com.caldalia.relayScripts.ProcessExecution;
 
 namespace GarreDex.Nodes
 {

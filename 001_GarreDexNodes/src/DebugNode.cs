@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using GarreDex.Nodes.FileIO;
 using GarreDex.Nodes.IO;
-using static NodeFactory;
+using static GarreDex.Nodes.NodeFactory;
 
 namespace GarreDex.Nodes
 {

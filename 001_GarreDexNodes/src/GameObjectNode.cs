@@ -404,11 +404,6 @@ namespace GarreDex.Nodes
         /// </summary>
         public void RunAction()
         {
-            // gameObject is resolved from the id held before this run. A newly connected object
-            // input only changes m_GameObjectId and the title, so the writes below still go to the
-            // earlier object.
-            var objectIdentifierData = ObjectManager.Instance.GetObjectIdentifierData(m_GameObjectId);
-            var gameObject = objectIdentifierData.gameObject;
             if (IsSetter)
             {
                 if (m_GameObjectInput.HasValidConnection())
@@ -423,6 +418,9 @@ namespace GarreDex.Nodes
                         this.Title = objIdentifier.name;
                     }
                 }
+
+                // gameObject is resolved after a connected object input has set the id.
+                var gameObject = ObjectManager.Instance.GetObjectIdentifierData(m_GameObjectId).gameObject;
                 
                 if (m_PositionInput.HasValidConnection())
                 {

@@ -4,7 +4,7 @@ using UnityEngine;
 using GarreDex.Core.Components;
 using GarreDex.Nodes.FileIO;
 using GarreDex.Nodes.IO;
-using static NodeFactory;
+using static GarreDex.Nodes.NodeFactory;
 
 namespace GarreDex.Nodes
 {

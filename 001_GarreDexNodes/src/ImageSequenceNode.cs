@@ -252,7 +252,7 @@ namespace GarreDex.Nodes
                 return;
             }
             
-            assetPlayer.NextImage();
+            assetPlayer.PreviousImage();
         }
         
         private bool IsPlaying()

@@ -128,15 +128,12 @@ namespace GarreDex.Nodes
                         return Mathf.Cos(Mathf.Deg2Rad * a);
                     case "deg tan":
                         return Mathf.Tan(Mathf.Deg2Rad * a);
-                    // The deg inverse functions convert the input from degrees before calling
-                    // asin, acos or atan, and return radians. For example, an input of 90 becomes
-                    // about 1.5708, which lies outside the asin domain and gives NaN.
                     case "deg asin":
-                        return Mathf.Asin(Mathf.Deg2Rad * a);
+                        return Mathf.Rad2Deg * Mathf.Asin(a);
                     case "deg acos":
-                        return Mathf.Acos(Mathf.Deg2Rad * a);
+                        return Mathf.Rad2Deg * Mathf.Acos(a);
                     case "deg atan":
-                        return Mathf.Atan(Mathf.Deg2Rad * a);
+                        return Mathf.Rad2Deg * Mathf.Atan(a);
 
                     case "deg to rad":
                         return Mathf.Deg2Rad * a;

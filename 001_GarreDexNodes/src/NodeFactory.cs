@@ -264,7 +264,7 @@ namespace GarreDex.Nodes
 		{
 			var result = new List<KeyValuePair<string, Type>>();
 			Type nodeBaseType = typeof(NodeBase);
-			Dictionary<string, Type> runtimeTypes = referenceProvider.RuntimeScriptingManager.GetAvailableRuntimeTypes(nodeBaseType);
+			Dictionary<string, Type> runtimeTypes = referenceProvider.RuntimeScriptingManager.GetAvailableRuntimeTypesDictionary(nodeBaseType);
 
 			foreach (KeyValuePair<string, Type> type in runtimeTypes)
 			{

@@ -218,14 +218,12 @@ namespace GarreDex.Nodes
 
             InputBase input = this.FindInput(output.InputReference);
 
-            // The loop returns on its first output, so only the first output of each connected
-            // node is followed.
             foreach(OutputBase recOutput in this.FindNode(input.OwnerGuid).Outputs)
             {
                 if(recOutput.OwnerGuid == firstNodeGuid)
                     return true;
-                else
-                    return this.IsConnectionLooping(firstNodeGuid, recOutput);
+                else if(this.IsConnectionLooping(firstNodeGuid, recOutput))
+                    return true;
             }
 
             return false;

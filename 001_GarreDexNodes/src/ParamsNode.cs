@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine.UIElements;
+using GarreDex.Nodes.FileIO;
 using GarreDex.Nodes.IO;
 
 namespace GarreDex.Nodes

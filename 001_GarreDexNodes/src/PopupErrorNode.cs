@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using GarreDex.Core;
-using GarreDex.Hopper;
 using GarreDex.Nodes.FileIO;
 using GarreDex.Nodes.IO;
 
@@ -106,8 +105,7 @@ namespace GarreDex.Nodes
 
         private void ShowPopup()
         {
-            // Uses the info popup call even though this is the error node.
-            NodeTree.ReferenceProvider.HopperReference.ShowInfoPopup(
+            NodeTree.ReferenceProvider.HopperReference.ShowErrorPopup(
                 m_TitleInput.GetString(),
                 m_MessageInput.GetString(),
                 ("Ok", OnClickOK)

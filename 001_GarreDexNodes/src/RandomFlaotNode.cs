@@ -72,7 +72,7 @@ namespace GarreDex.Nodes {
 			else if ( m_MaxInput.HasValidConnection() ){
 				return UnityEngine.Mathf.Lerp( m_MinInput.GetFloat(), m_MaxInput.GetFloat(), (float)m_Random.NextDouble () );
 			}
-			return UnityEngine.Mathf.Lerp( m_MinInput.GetFloat(), m_MaxInput.GetFloat(), (float)m_Random.NextDouble () );
+			return (float)m_Random.Next ();
 		}
 
 		private float GetRandom01(){

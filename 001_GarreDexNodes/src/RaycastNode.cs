@@ -5,7 +5,6 @@ using GarreDex.Core.Components;
 using GarreDex.Nodes.FileIO;
 using GarreDex.Nodes.IO;
 using UnityEngine;
-using GarreDex.GUIStyles;
 
 namespace GarreDex.Nodes
 {

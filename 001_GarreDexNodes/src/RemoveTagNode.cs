@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using GarreDex.Nodes.FileIO;
-using GarreDex.Nodes.GUI;
 using GarreDex.Nodes.IO;
 using GarreDex.Core.Components;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using GarreDex.GUIStyles;
 using GarreDex.Nodes.FileIO;
 using GarreDex.Nodes.IO;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine.SceneManagement;
-using GarreDex.GUIStyles;
 using GarreDex.Nodes.FileIO;
 using GarreDex.Nodes.IO;
 

@@ -5,7 +5,6 @@ namespace GarreDex.Nodes
     using System.Linq;
 
     using Newtonsoft.Json;
-    using Sdk.IO;
 
     using UnityEngine;
     using UnityEngine.Video;

@@ -8,7 +8,6 @@ namespace GarreDex.Nodes
     using UnityEngine;
 
     using GarreDex.Core.AssetManagment;
-    using GarreDex.Core.AssetManagment.Containers;
     using GarreDex.Nodes.IO;
 
     using static GarreDex.Nodes.NodeFactory;
@@ -39,11 +38,10 @@ namespace GarreDex.Nodes
             VarType.GameObject
         };
 
-        /// <summary>
-        /// No output types are declared, yet MakeIO names Outputs[0], so that output must exist by
-        /// the time MakeIO runs.
-        /// </summary>
-        private static List<VarType> m_OutputTypes = new List<VarType>();
+        private static List<VarType> m_OutputTypes = new List<VarType>()
+        {
+            VarType.Flow
+        };
 
         private List<Asset> m_Assets;
 
@@ -55,6 +53,17 @@ namespace GarreDex.Nodes
         private string m_AssetGuidString;
 
         private NodeTree m_NodeTree;
+
+        public SpawnObjectNode(NodeTree nodeTree, Guid nodeInstanceGuid)
+            : base(nodeTree, nodeInstanceGuid, null, m_InputTypes, m_OutputTypes, VarMode.notAVariable)
+        {
+        }
+
+        public SpawnObjectNode(NodeTree nodeTree, FileIO.NodeFile nodeFile, FileIO.NodeFileEntry nodeFileEntry)
+            : base(nodeTree, nodeFileEntry.Identity, nodeFileEntry, m_InputTypes, m_OutputTypes, VarMode.notAVariable)
+        {
+        }
+
         protected override void MakeIO(FileIO.NodeFileEntry nodeFileEntry)
         {
             m_FlowIn = Inputs[0];

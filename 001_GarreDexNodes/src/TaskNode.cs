@@ -6,7 +6,6 @@ using UnityEngine;
 using GarreDex.Nodes.FileIO;
 using GarreDex.Nodes.IO;
 using GarreDex.Nodes.Utils;
-using static GarreDex.Nodes.Utils.H_Nodes;
 
 namespace GarreDex.Nodes
 {
@@ -106,7 +105,7 @@ namespace GarreDex.Nodes
         {
             //Inputs
             // currently only flow input - no parameters
-            m_FlowInput = new InputBase(NodeTree, nodeFileEntry.Identity, nodeFileEntry.Inputs[0].Identity, defaultValueString: "", NodeFactory.VarType.Flow, symbol: SYMBOL_FLOW);
+            m_FlowInput = new InputBase(NodeTree, nodeFileEntry.Identity, nodeFileEntry.Inputs[0].Identity, displayName: "", NodeFactory.VarType.Flow, symbolClass: SYMBOL_FLOW);
             m_FlowInput.OutputReference = nodeFileEntry.Inputs[0].ConnectionGuid;
             m_FlowInput.RunAction = RunAction;
             Inputs.Add(m_FlowInput);
@@ -146,9 +145,8 @@ namespace GarreDex.Nodes
                 // Starts on the first task, or on an empty name when the list is empty.
                 this.GetTaskDescription.CurrentTask = GetTaskDescription.TaskList.Count > 0 ? GetTaskDescription.TaskList[0].TaskName : "";
                 SetCurrentTask(this.GetTaskDescription.CurrentTask);
-
-                this.GroupGuid = nodeFileEntry.GroupGuid;
             }
+            this.GroupGuid = nodeFileEntry.GroupGuid;
 
             #endregion
         }

@@ -7,7 +7,6 @@ using GarreDex.Nodes.FileIO;
 
 using GarreDex.Nodes.IO; 
 using GarreDex.Nodes.Utils; 
-using static GarreDex.Nodes.Utils.H_Nodes;
 using GarreDex.Nodes;
 
 namespace GarreDex.Nodes

@@ -95,7 +95,7 @@ namespace GarreDex.Nodes
                 m_Vector2Output = new Vector2Output(
                 NodeTree,
                 nodeInstanceGuid,
-                outputId);
+                outputId, null);
                 m_Vector2Output.Vector2Value = vector2;
                 m_Vector2Output.InputReference = outputRef;
                 Outputs.Add(m_Vector2Output);

@@ -183,7 +183,7 @@ public class VideoPlayerNode : NodeBase
 
 			videoScreenData.SetAsset(guid);
 		}
-		else if (videoScreenData.VideoScreenType == VideoScreenData.VideoScreenTypes.VideoUrl)
+		else if (videoScreenData.VideoScreenType == VideoScreenData.VideoScreenTypes.Url)
 		{
 			videoScreenData.ChangeVideoUrl(m_VideoSourceData.VideoUrl);
 		}

@@ -59,7 +59,7 @@ namespace GarreDex.Nodes
                 return;
             }
 
-            int go_id = m_GameObjectIn.GetGameObjectId();
+            Guid go_id = m_GameObjectIn.GetGameObjectId();
             GameObject go = ObjectManager.Instance.GetObjectIdentifierData(go_id)?.gameObject;
             // An unknown id or destroyed object is skipped silently; flow still continues.
             if (go == null)

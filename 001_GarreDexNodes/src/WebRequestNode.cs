@@ -5,7 +5,6 @@ using System;
 using CaldaLia;
 using CaldaLia.Processes;
 using GarreDex.Core.Components;
-using GarreDex.Core.FileIO;
 using GarreDex.Nodes.FileIO;
 using GarreDex.Nodes.IO;
 using static CaldaLia.Processes.Process;
@@ -73,8 +72,21 @@ namespace GarreDex.Nodes
 
             // A new node gets a fresh id for every port and unconnected references; argument order
             // must match MakeIO's parameters.
-            MakeIO(NodeInstanceGuid, Guid.NewGuid(), NodeTree.INVALID_GUID, Guid.NewGuid(), NodeTree.INVALID_GUID, Guid.NewGuid(), NodeTree.INVALID_GUID, Guid.NewGuid(), NodeTree.INVALID_GUID, Guid.NewGuid(), NodeTree.INVALID_GUID, Guid.NewGuid(), NodeTree.INVALID_GUID, Guid.NewGuid(), NodeTree.INVALID_GUID,
+            MakeIO(NodeInstanceGuid, Guid.NewGuid(), NodeTree.INVALID_GUID, Guid.NewGuid(), NodeTree.INVALID_GUID, Guid.NewGuid(), NodeTree.INVALID_GUID, Guid.NewGuid(), NodeTree.INVALID_GUID, Guid.NewGuid(), NodeTree.INVALID_GUID, Guid.NewGuid(), NodeTree.INVALID_GUID,
                 Guid.NewGuid(), NodeTree.INVALID_GUID);
+        }
+
+        public WebRequestNode(NodeTree nodeTree, NodeFile nodeFile, NodeFileEntry nodeFileEntry)
+            : base(nodeTree, nodeFileEntry.Identity)
+        {
+            // The saved Params are the node's extra data, as JSON.
+            m_Params = nodeFileEntry.ExtraDataStringId != NodeTree.INVALID_GUID ? JsonConvert.DeserializeObject<Params>(nodeFile.StringList[nodeFileEntry.ExtraDataStringId]) : new();
+            m_Result = "";
+            GroupGuid = nodeFileEntry.GroupGuid;
+
+            MakeIO(nodeFileEntry.Identity, nodeFileEntry.Inputs[0].Identity, nodeFileEntry.Inputs[0].ConnectionGuid, nodeFileEntry.Inputs[1].Identity, nodeFileEntry.Inputs[1].ConnectionGuid, nodeFileEntry.Inputs[2].Identity, nodeFileEntry.Inputs[2].ConnectionGuid,
+                nodeFileEntry.Outputs[0].Identity, nodeFileEntry.Outputs[0].ConnectionGuid, nodeFileEntry.Outputs[1].Identity, nodeFileEntry.Outputs[1].ConnectionGuid, nodeFileEntry.Outputs[2].Identity, nodeFileEntry.Outputs[2].ConnectionGuid,
+                nodeFileEntry.Outputs[3].Identity, nodeFileEntry.Outputs[3].ConnectionGuid);
         }
 
         private void MakeIO(Guid nodeInstanceGuid, Guid flowInputId, Guid flowInputRef, Guid headerInputId, Guid headerInputRef, Guid payloadInputId, Guid payloadInputRef,

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using GarreDex.Nodes.FileIO;
 using GarreDex.Nodes.IO;
 using GarreDex.Nodes.Utils;
-using static GarreDex.Nodes.Utils.H_Nodes;
 using GarreDex.Nodes;
 using UnityEngine;
 

@@ -365,7 +365,7 @@ namespace GarreDex.Nodes.IO
                 NodeFactory.VarType.JsonValue => ((JsonOutput)output).IntValue,
                 NodeFactory.VarType.Float => (int)OutputUtility.GetFloat(output),
                 NodeFactory.VarType.Int => OutputUtility.GetInt(output),
-                NodeFactory.VarType.String => OutputUtility.GetInt(output),
+                NodeFactory.VarType.String => int.TryParse(OutputUtility.GetString(output), out int i) ? i : 0,
                 _ => 0,
             };
         }

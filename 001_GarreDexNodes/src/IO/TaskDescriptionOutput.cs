@@ -2,8 +2,6 @@ namespace GarreDex.Nodes.IO
 {
     using System;
 
-    using GarreDex.Plugins.Processes;
-
     using static TaskNode;
 
 
