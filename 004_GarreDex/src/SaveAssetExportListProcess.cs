@@ -229,7 +229,7 @@ public class SaveAssetExportListProcess : Process
             // and are skipped.
             if (asset == null || 
                 string.IsNullOrEmpty(asset.LocalAssetPath) || 
-                asset.Provider.Name() == "DaltavioGarreDexPlugins.AssetManagment.BuiltInAssetsProvider")
+                ((PluginBase)asset.Provider).Name() == "DaltavioGarreDexPlugins.AssetManagment.BuiltInAssetsProvider")
             {
                 continue;
             }

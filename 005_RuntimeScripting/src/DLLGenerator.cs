@@ -39,6 +39,13 @@ public class DLLGenerator
             new AllowedReference("com.garredex.plugin-core", false),
             new AllowedReference("com.garredex.node-editor", false),
             new AllowedReference("com.garredex.asset-management", false),
+            // The same parts as built outside Unity: the runtime's core library, the engine
+            // stand-in and the one assembly of the Unity-side code.
+            new AllowedReference("System.Private.CoreLib", false),
+            new AllowedReference("System.Runtime", false),
+            new AllowedReference("System.Collections", false),
+            new AllowedReference("Stubs", false),
+            new AllowedReference("GarreDex", false),
         };
     
     public static void GenerateDLL(string assemblyName, List<string> sourceFilePaths, string outputDllPath, IReferenceProvider referenceProvider, IEnumerable<string> preprocessorDefines = null)

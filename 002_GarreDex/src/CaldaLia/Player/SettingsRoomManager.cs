@@ -12,7 +12,6 @@ using CaldaLia.Utils;
 using CaldaLia.User;
 using CaldaLia.Managers;
 using CaldaLia.HopperCore;
-using CaldaLia.Creator;
 using CaldaLia.Avatar;
 
 namespace CaldaLia.Player

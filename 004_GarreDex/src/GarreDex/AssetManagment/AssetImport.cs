@@ -17,7 +17,7 @@ using GarreDex.AssetManagment.AssetLoader;
 using GarreDex.AssetManagment.UnityBundle;
 using GarreDex.Core;
 using GarreDex.Core.AssetManagment;
-using GarreDex.Serialization;
+using Debug = UnityEngine.Debug;
 
 namespace GarreDex.AssetManagment
 {

@@ -12,6 +12,7 @@ namespace GarreDex.AssetManagment
     public class FolderMonitor
     {
         private Dictionary<string, Dictionary<string, DateTime>> _folderStates = new Dictionary<string, Dictionary<string, DateTime>>();
+        private Dictionary<string, bool> _includeSubfolders = new Dictionary<string, bool>();
 
         /// <summary>
         /// Adds a folder to the being monitored.
@@ -26,6 +27,7 @@ namespace GarreDex.AssetManagment
                 return;
             }
 
+            _includeSubfolders[folderPath] = includeSubfolders;
             ScanFolder(folderPath, includeSubfolders);
         }
 
@@ -69,10 +71,8 @@ namespace GarreDex.AssetManagment
             if (!_folderStates.ContainsKey(folderPath) || !Directory.Exists(folderPath))
                 return false;
 
-            // Rechecks always include subfolders, even when the folder was added with
-            // includeSubfolders false, so the first check of such a folder can count extra files
-            // and report a change.
-            bool includeSubfolders = true;
+            // Rechecks scan as deep as the folder was added with.
+            bool includeSubfolders = _includeSubfolders[folderPath];
             var currentState = GetFolderState(folderPath, includeSubfolders);
             var previousState = _folderStates[folderPath];
 
@@ -113,7 +113,7 @@ namespace GarreDex.AssetManagment
             if (!_folderStates.ContainsKey(folderPath) || !Directory.Exists(folderPath))
                 return changedFiles;
 
-            var currentState = GetFolderState(folderPath, true);
+            var currentState = GetFolderState(folderPath, _includeSubfolders[folderPath]);
             var previousState = _folderStates[folderPath];
 
             // Find new or modified files

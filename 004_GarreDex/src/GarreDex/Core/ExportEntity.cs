@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 using UnityEngine;
 using GarreDex.Core.Components;
-using GarreDex.Core.Components.DataComponentBase;
+using static GarreDex.Core.Components.DataComponentBase;
 
 namespace GarreDex.Core
 {

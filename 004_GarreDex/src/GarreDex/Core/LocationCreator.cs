@@ -96,9 +96,13 @@ namespace GarreDex.Core
 						throw new IOException($"Archive entry '{entry.FullName}' would be extracted outside of '{destinationRoot}'.");
 					}
 					Debug.Log(destinationPath);
-					// ExtractToFile without overwrite throws if the file already exists, and no
-					// subfolders are created, so nested entries need their folders to exist
-					// already.
+					// ExtractToFile without overwrite throws if the file already exists; a directory
+					// entry (no name) makes its folder, so nested entries that follow it find it.
+					if (entry.Name.Length == 0)
+					{
+						Directory.CreateDirectory(destinationPath);
+						continue;
+					}
 					entry.ExtractToFile(destinationPath);
 				}
 			}

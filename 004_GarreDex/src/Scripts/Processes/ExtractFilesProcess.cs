@@ -66,7 +66,11 @@ namespace Scripts.Processes
                     {
                         Directory.CreateDirectory(destinationDirectory);
                     }
-                    entry.ExtractToFile(destinationPath, true);
+                    // Directory entries have no name and only need their folder, made above.
+                    if (entry.Name.Length > 0)
+                    {
+                        entry.ExtractToFile(destinationPath, true);
+                    }
                     // With 4 entries, progress runs 0.25, 0.5, 0.75, 1.0. The final call to 1 also
                     // covers an archive with no entries.
                     ChangeProgress(++extractedEntries / (float)totalEntries);

@@ -1,5 +1,6 @@
 using System.Threading.Tasks;
 using CaldaLia.Processes;
+using CaldaLia.HopperCore;
 using UnityEngine;
 using System;
 using System.Collections;
@@ -104,9 +105,8 @@ namespace Scripts.Processes
             SunComponent sun = UnityEngine.Object.FindAnyObjectByType<SunComponent>();
             sun?.ApplyLocationSunData(locationData.SunData);
 
-            // The ambient clip is applied only when its asset was loaded from the archive, even in
-            // the non-shallow path.
-            if (!string.IsNullOrEmpty(locationData.AmbientAudioData.AssetGuidString) &&
+            // The ambient clip is applied only when its asset was loaded from the archive.
+            if (!string.IsNullOrEmpty(locationData.AmbientAudioData.AssetGuidString) && m_LoadAssetArchiveProcess != null &&
                 m_LoadAssetArchiveProcess.LoadedAssets.ContainsKey(locationData.AmbientAudioData.AssetGuidString))
             {
                 AudioClip ambientAudioClip = m_LoadAssetArchiveProcess.LoadedAssets[locationData.AmbientAudioData.AssetGuidString].Object as AudioClip;
@@ -277,7 +277,7 @@ namespace Scripts.Processes
                 {
                     foreach (var kvp in m_LoadAssetArchiveProcess.LoadedAssets)
                     {
-                        if (kvp.Value.AssetType == AssetTypes.ASSET_CONTAINER)
+                        if (kvp.Value.AssetType == AssetTypes.UnityBundle)
                         {
                             IContainerAsset containerAsset = kvp.Value.Object as IContainerAsset;
                             unloadSceneWatcher.UnloadEvent.AddListener(() =>

@@ -117,7 +117,7 @@ namespace Scripts.Processes
                     yield return new WaitUntil(() => loadAssetFromMemoryStreamProcess.IsFinished());
                     shallowAsset.Object = loadAssetFromMemoryStreamProcess.LoadedObject;
 
-                    if (shallowAsset.AssetType == AssetTypes.PREFAB)
+                    if (shallowAsset.AssetType == AssetTypes.Prototype)
                     {
                         // Built-in prefabs are copied before being hidden, so the Resources prefab
                         // itself is never reparented.
@@ -155,7 +155,7 @@ namespace Scripts.Processes
                     {
                         using (ZipArchive session = new ZipArchive(assetFileMemoryStream, ZipArchiveMode.Read))
                         {
-                            if (shallowAsset.AssetType == AssetTypes.ASSET_CONTAINER)
+                            if (shallowAsset.AssetType == AssetTypes.UnityBundle)
                             {
                                 BundleAssetContainer bundleAssetContainer = new BundleAssetContainer();
                                 yield return bundleAssetContainer.Initialize(session);
@@ -201,14 +201,14 @@ namespace Scripts.Processes
                                             referenceProvider, 
                                             shallowAsset.AssetFilename,
                                             m_VideoExtractionDirectory, 
-                                            isArchive: true,
+                                            loadVideoFromStream: true,
                                             shallowAssets:shallowAssets);
                                 loadAssetFromMemoryStreamProcess.Start();
                                 yield return new WaitUntil(() => loadAssetFromMemoryStreamProcess.IsFinished());
                                 shallowAsset.Object = loadAssetFromMemoryStreamProcess.LoadedObject;
                             }
                             
-                            if (shallowAsset.AssetType == AssetTypes.PREFAB)
+                            if (shallowAsset.AssetType == AssetTypes.Prototype)
                             {
                                 (shallowAsset.Object as GameObject)?.transform.SetParent(m_HiddenParent.transform);
                             }

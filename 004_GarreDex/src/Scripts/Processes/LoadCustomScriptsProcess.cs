@@ -37,7 +37,7 @@ namespace Scripts.Processes
             var assetExportList = JsonConvert.DeserializeObject<AssetExportList>(jsonString, JsonSerializationHelper.CreateJsonSerializerSettingsWithDataComponents(m_ReferenceProvider));
             foreach (var asset in assetExportList.Assets)
             {
-                if (asset.AssetType == AssetTypes.CustomCSharpScript)
+                if (asset.AssetType == AssetTypes.Script)
                 {
                     Dictionary<string, MemoryStream> archiveContents = new Dictionary<string, MemoryStream>();
                     using (ZipArchive archive = ZipFile.OpenRead(m_AssetArchivePath))

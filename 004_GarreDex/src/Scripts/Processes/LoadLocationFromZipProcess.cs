@@ -5,7 +5,6 @@ using UnityEngine;
 using CaldaLia.Processes;
 using GarreDex.Core;
 using GarreDex.Core.Plugins;
-using GarreDex.DataComponents;
 
 namespace Scripts.Processes
 {

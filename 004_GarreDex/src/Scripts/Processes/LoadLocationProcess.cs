@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using Scripts.Interfaces.References;
 using Scripts.Serialization;
-using Scripts.Visual;
 using System.Collections.Generic;
 using Unity.Mathematics;
 using UnityEngine;
@@ -9,7 +8,6 @@ using CaldaLia.Processes;
 using GarreDex.Core;
 using GarreDex.Core.AssetManagment;
 using GarreDex.Core.Plugins;
-using GarreDex.DataComponents;
 
 namespace Scripts.Processes
 {
@@ -151,7 +149,7 @@ namespace Scripts.Processes
             }
             else
             {
-                loadCustomScriptsProcessStandalone = new LoadCustomScriptsProcess(loadAssetExportListProcess, m_ReferenceProvider, "", "");
+                loadCustomScriptsProcessStandalone = new LoadCustomScriptsProcess(loadAssetExportListProcess, m_ReferenceProvider, m_AssetExportListPath, m_AssetArchivePath);
                 Add(loadCustomScriptsProcessStandalone, dependentProcess);
                 dependentProcess = loadCustomScriptsProcessStandalone;
             }

@@ -6,7 +6,6 @@ using CaldaLia.Processes;
 using GarreDex.Nodes;
 using GarreDex.Core;
 
-using GarreDex.Scripting;
 using GarreDex.Core.Plugins;
 using Scripts.Serialization;
 

@@ -42,7 +42,7 @@ namespace Scripts.Processes
                 foreach (string filePath in files)
                 {
                     // Get relative path to maintain folder structure
-                    string relativePath = filePath.Substring(m_SourceFolderPath.Length + 1);
+                    string relativePath = Path.GetRelativePath(m_SourceFolderPath, filePath);
 
                     // Add file to zip
                     ZipFileExtensions.CreateEntryFromFile(archive, filePath, relativePath);

@@ -9,7 +9,6 @@ using GarreDex.Core;
 using GarreDex.Core.Processes;
 using GarreDex.Core.Plugins;
 using UnityEngine;
-using Scripts.Visual;
 using Newtonsoft.Json;
 
 namespace Scripts.Processes
@@ -138,7 +137,7 @@ namespace Scripts.Processes
         {
             string outputLogicFile = Path.Combine(m_ExportFolderPath, m_Location.LocationData.LocationLogicFile);
             return new SaveLogicFileProcess(
-                Path.Combine(m_Location.ProjectPath, m_Location.LocationData.LocationLogicFile),
+                Path.Combine(m_Location.LocationPath, m_Location.LocationData.LocationLogicFile),
                 outputLogicFile
                 );
         }

@@ -18,6 +18,7 @@ using GarreDex.Core.RuntimeScripting;
 using GarreDex.Core.Settings;
 using GarreDex.Core.UI;
 using GarreDex.Editor;
+using IAssetImporter = GarreDex.Core.AssetManagment.IAssetImporter;
 
 namespace Scripts.Serialization
 {

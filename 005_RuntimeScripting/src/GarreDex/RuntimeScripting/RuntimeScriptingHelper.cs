@@ -42,8 +42,8 @@ namespace GarreDex.RuntimeScripting
             outputFile.WriteLine("MinimumVisualStudioVersion = 10.0.40219.1");
             // The project line holds the asset name twice, as display name and as file path,
             // followed by the given guid as project id.
-            outputFile.WriteLine("Project(\"{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}\") = \"" + assetName + "\", \"{" + assetName +
-                                  ".csproj\", \"{ " + guid + "}\"");
+            outputFile.WriteLine("Project(\"{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}\") = \"" + assetName + "\", \"" + assetName +
+                                  ".csproj\", \"{" + guid + "}\"");
             outputFile.WriteLine("EndProject");
             outputFile.WriteLine("Global");
             outputFile.WriteLine("GlobalSection(SolutionConfigurationPlatforms) = preSolution");

@@ -5,12 +5,8 @@ using System;
 using UnityEngine;
 using System.IO.Compression;
 using GarreDex.AssetManagment.UnityBundle;
-using GarreDex.Serialization;
 using GarreDex.Core;
 using GarreDex.Core.AssetManagment;
-using GLTFast.Loading;
-using GLTFast.Logging;
-using GLTFast.Materials;
 
 namespace GarreDex.AssetManagment.AssetLoader
 {

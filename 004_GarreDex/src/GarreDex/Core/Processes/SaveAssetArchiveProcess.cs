@@ -84,7 +84,7 @@ namespace GarreDex.Core.Processes
                     && !(((PluginBase)asset.Provider).Name() == BUILTIN_ASSET_PROVIDER_NAME)
                 )
                 {
-                    if (asset.MetaData.AssetType == AssetTypes.ScriptSource) {
+                    if (asset.MetaData.AssetType == AssetTypes.Script) {
                         // For Scripts we want to compress the folder
                         if (Directory.Exists(asset.LocalAssetPath))
                         {

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.IO;
 using GarreDex.Core.AssetManagment;
 using GarreDex.Core.Plugins;
 using CaldaLia.Processes;
@@ -27,7 +28,11 @@ namespace GarreDex.Core.Processes
 
 		protected override IEnumerator ProcessFunc() 
 		{
-			// Ends at once without writing anything; the stored paths are never used.
+			// The location's logic file is copied as it is, replacing an older copy.
+			if (File.Exists(m_LogicFilePath))
+			{
+				File.Copy(m_LogicFilePath, m_FilePath, true);
+			}
 			yield break;
 		}
 

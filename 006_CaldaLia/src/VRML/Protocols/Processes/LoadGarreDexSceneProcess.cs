@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.IO;
 using Scripts.Interfaces.References;
 using Scripts.Processes;
 using Scripts.Serialization;
@@ -39,15 +40,15 @@ namespace CaldaLia.VRML.Protocols.Processes
             var deserReferenceProvider = Object.FindAnyObjectByType<DeserializationReferenceProvider>();
             // New GUIDs give each load its own archive file and extraction folder in the temporary
             // cache.
-            string zipPath = Application.temporaryCachePath + "\\" + Guid.NewGuid() + ".zip";
-            string extractedZipDir = Application.temporaryCachePath + "\\" + Guid.NewGuid() + "\\";
+            string zipPath = Path.Combine(Application.temporaryCachePath, Guid.NewGuid() + ".zip");
+            string extractedZipDir = Path.Combine(Application.temporaryCachePath, Guid.NewGuid().ToString()) + Path.DirectorySeparatorChar;
             var loadProcess = new LoadLocationFromZipProcess(
                 null,
                 m_LocationFilePath,
                 zipPath,
                 extractedZipDir,
                 deserReferenceProvider,
-                doCleaning: false
+                loadActiveScene: false
                 );
             loadProcess.Start();
 

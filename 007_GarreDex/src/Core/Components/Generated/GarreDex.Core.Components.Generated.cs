@@ -7,7 +7,7 @@ namespace GarreDex.Core.Components.Generated {
 	/// </summary>
 	[dotnow.GeneratedAttribute]
 	[dotnow.CLRProxyBindingAttribute(typeof(global::GarreDex.Core.Components.DataComponentBase))]
-	public class DataComponentBase_ProxyBinding : global::GarreDex.Core.Components.DataComponentBase, dotnow.Interop.ICLRProxy, global::GarreDex.Core.Components.Generated.IDataComponentBase_ProxyBinding {
+	public class DataComponentBase_ProxyBinding : global::GarreDex.Core.Components.DataComponentBase, dotnow.Interop.ICLRProxy, global::GarreDex.Core.Components.IDataComponentBase_ProxyBinding {
 #pragma warning disable 0067, 0649, 1591
 		/// <summary>
 		/// These are assigned only by InitializeProxy. Until then instance is null.
