@@ -37,6 +37,6 @@ namespace TMPro
 
     public class TMP_InputField : MonoBehaviour
     {
-        public string text { get; set; }
+        public string text { get; set; } = "";
     }
 }

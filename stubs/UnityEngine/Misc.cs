@@ -19,11 +19,17 @@ namespace UnityEngine
         public static Material skybox { get; set; }
     }
 
+    // Unity builds the project's Resources folders into the player; here they are the files of the
+    // Resources folder beside the program, and a text file loads as a TextAsset.
     public static class Resources
     {
-        internal static readonly Dictionary<string, Object> s_Registry = new Dictionary<string, Object>();
         public static T Load<T>(string path) where T : Object => Load(path) as T;
-        public static Object Load(string path) => s_Registry.TryGetValue(path, out var o) ? o : null;
+        public static Object Load(string path)
+        {
+            var folder = System.IO.Path.Combine(AppContext.BaseDirectory, "Resources", System.IO.Path.GetDirectoryName(path));
+            var file = System.IO.Directory.Exists(folder) ? System.IO.Directory.GetFiles(folder, System.IO.Path.GetFileName(path) + ".*").FirstOrDefault() : null;
+            return file == null ? null : new TextAsset(System.IO.File.ReadAllText(file));
+        }
     }
 
     public static class Random

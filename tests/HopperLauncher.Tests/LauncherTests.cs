@@ -3,6 +3,7 @@ using System.IO;
 using System.IO.Pipes;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
@@ -24,6 +25,10 @@ namespace HopperLauncher.Tests
 
         static LauncherTests()
         {
+            // The launcher starts the registry's viewer command on start; none is run here.
+            var root = Microsoft.Win32.Registry.ClassesRoot;
+            var command = root.OpenSubKey(@"hopper\cmd_x")?.GetValue(null);
+            root.DeleteSubKeyTree("hopper", false);
             var created = new ManualResetEventSlim();
             var ui = new Thread(() =>
             {
@@ -37,6 +42,8 @@ namespace HopperLauncher.Tests
             s_Launcher = Launcher.Instance;
             WaitForLog("Server: waiting for client...");
             s_StartedOwnServer = Count("No existing HopperLauncher found") > 0;
+            WaitForLog("Registry value not found");
+            if (command != null) root.CreateSubKey(@"hopper\cmd_x").SetValue(null, command);
         }
 
         static string[] Log()
@@ -168,6 +175,55 @@ namespace HopperLauncher.Tests
             var clear = (Button)typeof(Launcher).GetField("clearButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(s_Launcher);
             s_Launcher.Invoke(new Action(clear.PerformClick));
             Assert.Empty(Log());
+        }
+
+        static string RepoRoot([CallerFilePath] string thisFile = "") => Path.GetFullPath(Path.Combine(Path.GetDirectoryName(thisFile), "..", ".."));
+
+        static void WaitForFile(string path, string text, int count)
+        {
+            for (int i = 0; i < 600 && (!File.Exists(path) || File.ReadAllText(path).Split(new[] { text }, StringSplitOptions.None).Length <= count); i++) Thread.Sleep(50);
+            Assert.True(File.Exists(path) && File.ReadAllText(path).Split(new[] { text }, StringSplitOptions.None).Length > count, path);
+        }
+
+        [Fact]
+        public void V5_TheLaunchButtonStartsTheViewerWhichOpensForwardedUrls()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "hopper-v5-" + Guid.NewGuid().ToString("N"));
+            var output = Path.Combine(dir, "out");
+            var builder = System.Diagnostics.Process.Start("dotnet", $"\"{RepoRoot()}/examples/Builder/bin/Debug/net10.0/Builder.dll\" \"{RepoRoot()}/examples/Builder/SampleLocation/Locations/Harbor\" \"{output}\" \"{output}\"");
+            Assert.True(builder.WaitForExit(120000) && builder.ExitCode == 0);
+            var vrml = Path.Combine(output, "Harbor.vrml");
+
+            var script = Path.Combine(dir, "viewer.sh");
+            var viewerLog = Path.Combine(dir, "viewer.log");
+            File.WriteAllText(script, $"#!/bin/sh\nexec dotnet \"{RepoRoot()}/examples/PortalHopper/bin/Debug/net10.0/PortalHopper.dll\" \"$@\" --frames 3600 > \"{viewerLog}\" 2>&1\n");
+            System.Diagnostics.Process.Start("chmod", $"+x \"{script}\"").WaitForExit();
+            var root = Microsoft.Win32.Registry.ClassesRoot;
+            var previous = root.OpenSubKey(@"hopper\cmd_x")?.GetValue(null);
+            try
+            {
+                root.CreateSubKey(@"hopper\cmd_x").SetValue(null, $"\"{script}\" %1");
+                var registrations = Count("Received command: CMD_REGISTER_HOPPER");
+                s_Launcher.Invoke(new Action(() =>
+                {
+                    var field = typeof(Launcher).GetField("url_text", BindingFlags.NonPublic | BindingFlags.Instance);
+                    ((TextBox)field.GetValue(s_Launcher)).Text = vrml;
+                    ((Button)typeof(Launcher).GetField("launch_button", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(s_Launcher)).PerformClick();
+                }));
+                WaitForFile(viewerLog, "Hello from the location logic", 1);
+                WaitForLog("Received command: CMD_REGISTER_HOPPER", registrations);
+
+                // A second launcher started with the url forwards it; the running viewer opens it.
+                var second = System.Diagnostics.Process.Start("mono", $"\"{new Uri(typeof(Launcher).Assembly.CodeBase).LocalPath}\" \"{vrml}\"");
+                Assert.True(second.WaitForExit(20000));
+                WaitForFile(viewerLog, "Hello from the location logic", 2);
+            }
+            finally
+            {
+                System.Diagnostics.Process.Start("pkill", $"-f {dir}").WaitForExit();
+                if (previous != null) root.CreateSubKey(@"hopper\cmd_x").SetValue(null, previous);
+                else root.DeleteSubKeyTree("hopper", false);
+            }
         }
     }
 }

@@ -58,7 +58,7 @@ namespace UnityEngine.Networking
                 if (!Uri.TryCreate(url, UriKind.Absolute, out var uri) || uri.IsFile)
                 {
                     var path = uri?.IsFile == true ? uri.LocalPath : url;
-                    return File.Exists(path) ? (0, await File.ReadAllBytesAsync(path), null) : (0, null, "Cannot connect to destination host");
+                    return File.Exists(path) ? (0, File.ReadAllBytes(path), null) : (0, null, "Cannot connect to destination host");
                 }
                 var msg = new HttpRequestMessage(new HttpMethod(method), uri);
                 if (uploadHandler != null)

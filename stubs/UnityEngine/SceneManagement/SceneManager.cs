@@ -75,17 +75,19 @@ namespace UnityEngine.SceneManagement
         public static Scene GetSceneByName(string name) => new Scene(s_Scenes.FirstOrDefault(s => s.name == name));
         public static void MoveGameObjectToScene(GameObject go, Scene scene) => MoveToScene(go, scene.m_Data);
 
+        // As in Unity, the scene is listed at once and reports isLoaded when the load completes.
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
         {
             int frame = Time.frameCount;
-            return new AsyncOperation(() => Time.frameCount > frame, () => Load(sceneName, mode));
+            var data = new SceneData { name = sceneName, isLoaded = false };
+            s_Scenes.Add(data);
+            return new AsyncOperation(() => Time.frameCount > frame, () => Load(data, mode));
         }
 
-        static void Load(string sceneName, LoadSceneMode mode)
+        static void Load(SceneData data, LoadSceneMode mode)
         {
-            if (mode == LoadSceneMode.Single) foreach (var s in s_Scenes.ToList()) Unload(s);
-            var data = new SceneData { name = sceneName };
-            s_Scenes.Add(data);
+            if (mode == LoadSceneMode.Single) foreach (var s in s_Scenes.ToList()) if (s != data) Unload(s);
+            data.isLoaded = true;
             if (mode == LoadSceneMode.Single || s_Active == null) s_Active = data;
             sceneLoaded?.Invoke(new Scene(data), mode);
         }
