@@ -14,7 +14,8 @@ namespace UnityEngine
         public static string persistentDataPath => Dir("PersistentData");
         public static string dataPath => Dir("Data");
         public static string temporaryCachePath => Dir("TemporaryCache");
-        public static string streamingAssetsPath => Dir(Path.Combine("Data", "StreamingAssets"));
+        // Shipped with the program, beside it.
+        public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
         // The language of the current UI culture.
         public static SystemLanguage systemLanguage =>
             Enum.TryParse(CultureInfo.CurrentUICulture.TwoLetterISOLanguageName == "iv" ? "English" : new CultureInfo(CultureInfo.CurrentUICulture.TwoLetterISOLanguageName).EnglishName, out SystemLanguage l) ? l : SystemLanguage.Unknown;

@@ -272,6 +272,18 @@ namespace GarreDex.Tests
             Transform triangle = root.transform.Find("Triangle");
             Assert.Equal(3, triangle.GetComponent<MeshFilter>().sharedMesh.vertices.Length);
             Assert.NotNull(triangle.GetComponent<MeshRenderer>());
+
+            // A presentation goes through the converter program, one image a slide.
+            string pptx = Path.Combine(NewDir(), "talk.pptx");
+            using (var zip = ZipFile.Open(pptx, ZipArchiveMode.Create))
+            {
+                zip.CreateEntry("ppt/slides/slide1.xml");
+                zip.CreateEntry("ppt/slides/slide2.xml");
+            }
+            List<string> slides = null;
+            new GameObject("Host").AddComponent<ObjectManager>().StartCoroutine(import.CreateTempPowerPointImages(pptx, (list, output) => slides = list));
+            Assert.True(StandInEngine.RunUntil(() => { System.Threading.Thread.Sleep(1); return slides != null; }, 5000));
+            Assert.Equal(2, slides.Count);
         }
 
         [Fact]

@@ -180,6 +180,14 @@ namespace GarreDex.Tests
             Assert.Contains("Popup (Medium)", Log);
             AssertNear(new Vector3(2, 0, 3), ((Vector3Output)new RigNode(tree, Guid.NewGuid()).Outputs[1]).Vector3Value);
             AssertNear(new Vector3(1.7f, 1.2f, 3.3f), ((Vector3Output)new HandNode(tree, Guid.NewGuid()).Outputs[0]).Vector3Value);
+            AssertNear(new Vector3(2, 1.7f, 3), ((Vector3Output)new HeadNode(tree, Guid.NewGuid()).Outputs[0]).Vector3Value);
+            string link = Path.Combine(NewDir(), "link.sh"), opened = link + ".opened";
+            File.WriteAllText(link, $"#!/bin/sh\ntouch '{opened}'\n");
+            File.SetUnixFileMode(link, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
+            var openLink = new OpenLinkNode(tree, Guid.NewGuid());
+            openLink.SetExtraData(Newtonsoft.Json.JsonConvert.SerializeObject(new { Link = link }));
+            openLink.Inputs[0].RunAction();
+            Assert.True(SpinWait.SpinUntil(() => File.Exists(opened), 5000));
             new ChangeLocationNode(tree, Guid.NewGuid()).Inputs[0].RunAction();
             StandInEngine.RunFrames(3);
             Assert.Equal("", HopperRoot.Get<PortalManager>().CurrentVrmlUrl);
