@@ -74,7 +74,7 @@ namespace PortalHopper
         {
             if (scene.name == "GarreDex")
             {
-                foreach (Type type in new[] { typeof(ObjectManager), typeof(SignalsManager), typeof(SkyboxManager), typeof(AudioManager), typeof(UnloadSceneWatcher), typeof(PortalTarget) })
+                foreach (Type type in new[] { typeof(SignalsManager), typeof(SkyboxManager), typeof(AudioManager), typeof(UnloadSceneWatcher), typeof(PortalTarget) })
                     SceneManager.MoveGameObjectToScene(new GameObject(type.Name).AddComponent(type).gameObject, scene);
             }
             if (scene.name != "RigScene")
