@@ -5,10 +5,7 @@ using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
-using System.Text;
 using CaldaLia.Processes;
 using GarreDex.Core;
 using GarreDex.Core.AI;
@@ -306,14 +303,8 @@ namespace GarreDex.Tests
         public void WebRequestProcessReturnsTheResponseOrAnError()
         {
             StandInEngine.Reset();
-            var port = new TcpListener(IPAddress.Loopback, 0);
-            port.Start();
-            string url = $"http://127.0.0.1:{((IPEndPoint)port.LocalEndpoint).Port}/";
-            port.Stop();
-            using var server = new HttpListener();
-            server.Prefixes.Add(url);
-            server.Start();
-            server.BeginGetContext(Answer, server);
+            using var server = TestHttpServer.Echo();
+            string url = server.Url;
 
             var ok = new WebRequestProcess(WebRequestProcess.MethodTypes.POST, "echo", url, "ping", null, null);
             ok.Start();
@@ -324,21 +315,6 @@ namespace GarreDex.Tests
 
             Assert.Equal((Process.ProcessStatus.Success, "POST ping"), (ok.Status, ok.Result));
             Assert.Equal(Process.ProcessStatus.ERROR, missing.Status);
-        }
-
-        // Echoes method and body; any path but "/" is not found.
-        private static void Answer(IAsyncResult ar)
-        {
-            var server = (HttpListener)ar.AsyncState;
-            if (!server.IsListening)
-                return;
-            var context = server.EndGetContext(ar);
-            server.BeginGetContext(Answer, server);
-            string body = new StreamReader(context.Request.InputStream).ReadToEnd();
-            context.Response.StatusCode = context.Request.Url.AbsolutePath == "/" ? 200 : 404;
-            byte[] reply = Encoding.UTF8.GetBytes(context.Request.HttpMethod + " " + body);
-            context.Response.OutputStream.Write(reply, 0, reply.Length);
-            context.Response.Close();
         }
     }
 }

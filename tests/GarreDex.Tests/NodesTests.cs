@@ -2,11 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
 using System.Threading;
-using System.Threading.Tasks;
 using Newtonsoft.Json;
 using UnityEngine;
 using GarreDex.Core.AssetManagment;
@@ -268,24 +264,8 @@ namespace GarreDex.Tests
         [Fact]
         public void N7_WebRequestNodeGetsAndPosts()
         {
-            var free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            string url = $"http://127.0.0.1:{((IPEndPoint)free.LocalEndpoint).Port}/";
-            free.Stop();
-            using var server = new HttpListener();
-            server.Prefixes.Add(url);
-            server.Start();
-            _ = Task.Run(async () =>
-            {
-                while (server.IsListening)
-                {
-                    var context = await server.GetContextAsync();
-                    string body = new StreamReader(context.Request.InputStream).ReadToEnd();
-                    byte[] reply = Encoding.UTF8.GetBytes(context.Request.HttpMethod + " " + body);
-                    context.Response.OutputStream.Write(reply, 0, reply.Length);
-                    context.Response.Close();
-                }
-            });
+            using var server = TestHttpServer.Echo();
+            string url = server.Url;
 
             var w = new Wbl();
             var get = w.Node(WebRequestNode.NODE_GUID, 3, 4, JsonConvert.SerializeObject(new WebRequestNode.Params { MessageType = "GET", Url = url }));

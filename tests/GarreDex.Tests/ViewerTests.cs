@@ -1,10 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Reflection;
 using System.Threading;
-using System.Threading.Tasks;
 using CaldaLia.HopperCore;
 using CaldaLia.Managers;
 using CaldaLia.Player;
@@ -92,43 +90,24 @@ namespace GarreDex.Tests
         {
             string outDir = NewDir();
             string vrml = BuildSampleLocation(outDir);
-            var listener = new HttpListener();
-            string url = $"http://127.0.0.1:{new System.Random().Next(20000, 60000)}/";
-            listener.Prefixes.Add(url);
-            listener.Start();
-            Task.Run(() =>
+            using var server = new TestHttpServer((request, body) => (200, File.ReadAllBytes(Path.Combine(outDir, request.Url.AbsolutePath.TrimStart('/')))));
+            string url = server.Url;
+            File.WriteAllText(Path.Combine(outDir, "Http.vrml"), File.ReadAllText(vrml).Replace(outDir + "/", url));
+            foreach (string path in new[] { vrml, url + "Http.vrml" })
             {
-                while (listener.IsListening)
-                {
-                    var context = listener.GetContext();
-                    byte[] body = File.ReadAllBytes(Path.Combine(outDir, context.Request.Url.AbsolutePath.TrimStart('/')));
-                    context.Response.OutputStream.Write(body);
-                    context.Response.Close();
-                }
-            });
-            try
-            {
-                File.WriteAllText(Path.Combine(outDir, "Http.vrml"), File.ReadAllText(vrml).Replace(outDir + "/", url));
-                foreach (string path in new[] { vrml, url + "Http.vrml" })
-                {
-                    StandInEngine.Reset();
-                    PortalHopper.Program.BuildStartScene(new[] { path });
-                    int lines = Log.Split("Hello from the location logic").Length;
-                    // The loading scene goes last, after the visitor is placed.
-                    Assert.True(RunUntil(() => Log.Split("Hello from the location logic").Length > lines && !SceneManager.GetSceneByName("LoadingScene").IsValid()), Log);
+                StandInEngine.Reset();
+                PortalHopper.Program.BuildStartScene(new[] { path });
+                int lines = Log.Split("Hello from the location logic").Length;
+                // The loading scene goes last, after the visitor is placed.
+                Assert.True(RunUntil(() => Log.Split("Hello from the location logic").Length > lines && !SceneManager.GetSceneByName("LoadingScene").IsValid()), Log);
 
-                    Scene scene = SceneManager.GetSceneByName("GarreDex");
-                    var objects = scene.GetRootGameObjects().Where(go => go.GetComponent<ObjectIdentifierData>() != null).ToList();
-                    Assert.Equal(new[] { "Lamp", "Screen" }, objects.Select(go => go.name).OrderBy(n => n));
-                    Assert.NotNull(objects.Single(go => go.name == "Screen").GetComponent<ImageScreenData>());
-                    Transform rig = UserRig.Instance.transform;
-                    AssertNear(new Vector3(3, 0, 4), rig.position);
-                    AssertNear(Vector3.right, rig.forward);
-                }
-            }
-            finally
-            {
-                listener.Stop();
+                Scene scene = SceneManager.GetSceneByName("GarreDex");
+                var objects = scene.GetRootGameObjects().Where(go => go.GetComponent<ObjectIdentifierData>() != null).ToList();
+                Assert.Equal(new[] { "Lamp", "Screen" }, objects.Select(go => go.name).OrderBy(n => n));
+                Assert.NotNull(objects.Single(go => go.name == "Screen").GetComponent<ImageScreenData>());
+                Transform rig = UserRig.Instance.transform;
+                AssertNear(new Vector3(3, 0, 4), rig.position);
+                AssertNear(Vector3.right, rig.forward);
             }
         }
 
