@@ -57,7 +57,11 @@ namespace CaldaLia.HopperCore
             {
                 // no launcher runs
             }
-            catch (Exception e) when (e is IOException || e is ObjectDisposedException)
+            catch (ObjectDisposedException)
+            {
+                // the viewer closed the pipe itself
+            }
+            catch (IOException)
             {
                 Debug.Log("Launcher connection closed.");
             }
