@@ -26,9 +26,7 @@ namespace HopperLauncher.Tests
         static LauncherTests()
         {
             // The launcher starts the registry's viewer command on start; none is run here.
-            var root = Microsoft.Win32.Registry.ClassesRoot;
-            var command = root.OpenSubKey(@"hopper\cmd_x")?.GetValue(null);
-            root.DeleteSubKeyTree("hopper", false);
+            using var noCommand = ViewerCommand(null);
             var created = new ManualResetEventSlim();
             var ui = new Thread(() =>
             {
@@ -43,7 +41,35 @@ namespace HopperLauncher.Tests
             WaitForLog("Server: waiting for client...");
             s_StartedOwnServer = Count("No existing HopperLauncher found") > 0;
             WaitForLog("Registry value not found");
-            if (command != null) root.CreateSubKey(@"hopper\cmd_x").SetValue(null, command);
+        }
+
+        sealed class Restore : IDisposable
+        {
+            public Action Action;
+            public void Dispose() => Action();
+        }
+
+        // Sets the viewer's command line in the registry (null: none) until the result is disposed,
+        // which puts back the one there was before.
+        static IDisposable ViewerCommand(string command)
+        {
+            var root = Microsoft.Win32.Registry.ClassesRoot;
+            var previous = root.OpenSubKey(@"hopper\cmd_x")?.GetValue(null);
+            void Set(object value)
+            {
+                if (value == null) root.DeleteSubKeyTree("hopper", false);
+                else root.CreateSubKey(@"hopper\cmd_x").SetValue(null, value);
+            }
+            Set(command);
+            return new Restore { Action = () => Set(previous) };
+        }
+
+        // Writes an executable shell script.
+        static string Script(string path, string body)
+        {
+            File.WriteAllText(path, "#!/bin/sh\n" + body + "\n");
+            System.Diagnostics.Process.Start("chmod", $"+x \"{path}\"").WaitForExit();
+            return path;
         }
 
         static string[] Log()
@@ -114,28 +140,22 @@ namespace HopperLauncher.Tests
         {
             var dir = Path.Combine(Path.GetTempPath(), "hopper launcher " + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
-            var script = Path.Combine(dir, "viewer.sh");
             var output = Path.Combine(dir, "args.txt");
-            File.WriteAllText(script, $"#!/bin/sh\nfor a in \"$@\"; do echo \"$a\" >> '{output}'; done\n");
-            System.Diagnostics.Process.Start("chmod", $"+x \"{script}\"").WaitForExit();
-
-            var root = Microsoft.Win32.Registry.ClassesRoot;
-            var previous = root.OpenSubKey(@"hopper\cmd_x")?.GetValue(null);
+            var script = Script(Path.Combine(dir, "viewer.sh"), $"for a in \"$@\"; do echo \"$a\" >> '{output}'; done");
             try
             {
-                root.CreateSubKey(@"hopper\cmd_x").SetValue(null, $"\"{script}\" --url %1");
+                using var command = ViewerCommand($"\"{script}\" --url %1");
                 Assert.True(Registry.RunHopper("file:///a b.vrml"));
                 for (int i = 0; i < 100 && !File.Exists(output); i++) Thread.Sleep(50);
                 Thread.Sleep(200);
                 Assert.Equal(new[] { "--url", "file:///a b.vrml" }, File.ReadAllLines(output));
 
-                root.DeleteSubKeyTree("hopper");
-                Assert.False(Registry.RunHopper("x"));
+                using (ViewerCommand(null))
+                    Assert.False(Registry.RunHopper("x"));
                 Assert.Contains(Log(), l => l.Contains("Registry value not found"));
             }
             finally
             {
-                if (previous != null) root.CreateSubKey(@"hopper\cmd_x").SetValue(null, previous);
                 Directory.Delete(dir, true);
             }
         }
@@ -194,15 +214,11 @@ namespace HopperLauncher.Tests
             Assert.True(builder.WaitForExit(120000) && builder.ExitCode == 0);
             var vrml = Path.Combine(output, "Harbor.vrml");
 
-            var script = Path.Combine(dir, "viewer.sh");
             var viewerLog = Path.Combine(dir, "viewer.log");
-            File.WriteAllText(script, $"#!/bin/sh\nexec dotnet \"{RepoRoot()}/examples/PortalHopper/bin/Debug/net10.0/PortalHopper.dll\" \"$@\" --frames 3600 > \"{viewerLog}\" 2>&1\n");
-            System.Diagnostics.Process.Start("chmod", $"+x \"{script}\"").WaitForExit();
-            var root = Microsoft.Win32.Registry.ClassesRoot;
-            var previous = root.OpenSubKey(@"hopper\cmd_x")?.GetValue(null);
+            var script = Script(Path.Combine(dir, "viewer.sh"), $"exec dotnet \"{RepoRoot()}/examples/PortalHopper/bin/Debug/net10.0/PortalHopper.dll\" \"$@\" --frames 3600 > \"{viewerLog}\" 2>&1");
             try
             {
-                root.CreateSubKey(@"hopper\cmd_x").SetValue(null, $"\"{script}\" %1");
+                using var command = ViewerCommand($"\"{script}\" %1");
                 var registrations = Count("Received command: CMD_REGISTER_HOPPER");
                 s_Launcher.Invoke(new Action(() =>
                 {
@@ -221,8 +237,6 @@ namespace HopperLauncher.Tests
             finally
             {
                 System.Diagnostics.Process.Start("pkill", $"-f {dir}").WaitForExit();
-                if (previous != null) root.CreateSubKey(@"hopper\cmd_x").SetValue(null, previous);
-                else root.DeleteSubKeyTree("hopper", false);
             }
         }
     }
