@@ -7,9 +7,9 @@ namespace UnityEngine.UIElements
 
     public class EventBase
     {
-        public bool isPropagationStopped { get; private set; }
-        public void StopPropagation() => isPropagationStopped = true;
-        public void StopImmediatePropagation() => isPropagationStopped = true;
+        // Events go to the element's own callbacks only, so there is no propagation to stop.
+        public void StopPropagation() { }
+        public void StopImmediatePropagation() { }
     }
 
     public class ChangeEvent<T> : EventBase

@@ -93,7 +93,6 @@ namespace UnityEngine.UIElements
 
         public void AddToClassList(string className) => m_Classes.Add(className);
         public void RemoveFromClassList(string className) => m_Classes.Remove(className);
-        public bool ClassListContains(string className) => m_Classes.Contains(className);
 
         public void RegisterCallback<T>(EventCallback<T> callback) where T : EventBase
             => m_Callbacks[typeof(T)] = Delegate.Combine(m_Callbacks.GetValueOrDefault(typeof(T)), callback);

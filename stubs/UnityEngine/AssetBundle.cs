@@ -10,7 +10,6 @@ namespace UnityEngine
             return new AssetBundleCreateRequest(() => Time.frameCount > frame) { assetBundle = bundle };
         }
         public Object LoadAsset(string name) => null;
-        public Object[] LoadAllAssets() => new Object[0];
         public void Unload(bool unloadAllLoadedObjects) { }
     }
 

@@ -186,17 +186,6 @@ namespace UnityEngine
             foreach (var v in vertices) { min = Vector3.Min(min, v); max = Vector3.Max(max, v); }
             bounds = new Bounds((min + max) / 2f, max - min);
         }
-        public void RecalculateNormals()
-        {
-            var n = new Vector3[vertices.Length];
-            for (int i = 0; i + 2 < triangles.Length; i += 3)
-            {
-                int a = triangles[i], b = triangles[i + 1], c = triangles[i + 2];
-                var f = Vector3.Cross(vertices[b] - vertices[a], vertices[c] - vertices[a]);
-                n[a] += f; n[b] += f; n[c] += f;
-            }
-            normals = n.Select(v => v.normalized).ToArray();
-        }
     }
 
     // Keeps the samples it is given; no audio device.

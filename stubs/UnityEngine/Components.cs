@@ -114,7 +114,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public static Camera main => FindObjectsOfType<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera"));
-        public float fieldOfView { get; set; } = 60f;
     }
 
     // Plain state; no audio device.

@@ -39,7 +39,6 @@ namespace UnityEngine.SceneManagement
         internal static readonly SceneData DontDestroyScene = new SceneData { name = "DontDestroyOnLoad" };
 
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-        public static event UnityAction<Scene> sceneUnloaded;
 
         internal static SceneData ActiveData
         {
@@ -105,7 +104,6 @@ namespace UnityEngine.SceneManagement
             s.isLoaded = false;
             s_Scenes.Remove(s);
             if (s_Active == s) s_Active = s_Scenes.FirstOrDefault();
-            sceneUnloaded?.Invoke(new Scene(s));
         }
     }
 }
