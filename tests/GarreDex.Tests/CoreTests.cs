@@ -43,17 +43,18 @@ namespace GarreDex.Tests
 
         private class StepProcess : Process
         {
+            private readonly string m_Name;
             private readonly List<string> m_Log;
 
-            public StepProcess(string name, List<string> log) : base(name) { m_Log = log; }
+            public StepProcess(string name, List<string> log) : base(name) { m_Name = name; m_Log = log; }
 
             protected override IEnumerator ProcessFunc()
             {
-                m_Log.Add(Name + " start");
+                m_Log.Add(m_Name + " start");
                 ChangeProgress(0.5f);
                 yield return null;
                 yield return new WaitUntil(() => Time.frameCount > 0);
-                m_Log.Add(Name + " end");
+                m_Log.Add(m_Name + " end");
             }
         }
 

@@ -29,25 +29,20 @@ namespace CaldaLia.Processes
 
         public event Action<ProcessStatus> onFinished;
 
-        public string Name => m_Name;
-        public Sprite Icon => m_Icon;
         public ProcessStatus Status => m_Status;
         public float Progress => m_Progress;
 
         protected ProcessStatus m_Status = ProcessStatus.NotStarted;
 
-        private readonly string m_Name;
-        private readonly Sprite m_Icon;
         private float m_Progress;
 
         public Process(string name) : this(name, null)
         {
         }
 
+        // The name and icon are for a progress view, which this code does not have.
         public Process(string name, Sprite icon)
         {
-            m_Name = name;
-            m_Icon = icon;
         }
 
         public void Start()
