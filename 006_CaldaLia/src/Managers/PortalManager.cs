@@ -60,7 +60,7 @@ namespace CaldaLia.Managers
                 vrmlText = request.downloadHandler.text;
             }
 
-            Portal portal = VRMLFileHelper.ReadPortal(url, vrmlText);
+            Portal portal = VRMLFileHelper.ReadPortal(vrmlText);
             if (portal.Protocols.Count == 0)
             {
                 Debug.LogError($"The vrml {url} holds no protocol this viewer can load.");

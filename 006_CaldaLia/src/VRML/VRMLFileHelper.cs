@@ -50,11 +50,11 @@ namespace CaldaLia.VRML
         /// <summary>
         /// Protocols that are not registered in the same version, or that cannot be read, are left out.
         /// </summary>
-        public static Portal ReadPortal(string url, string vrmlText)
+        public static Portal ReadPortal(string vrmlText)
         {
             XmlDocument xmlDoc = new XmlDocument();
             xmlDoc.LoadXml(vrmlText);
-            Portal portal = new Portal(url);
+            Portal portal = new Portal();
             foreach (XmlElement element in xmlDoc.DocumentElement.GetElementsByTagName("protocol"))
             {
                 if (!s_ProtocolTypes.TryGetValue(element.GetAttribute("name"), out var protocolType) || element.GetAttribute("version") != protocolType.version)
