@@ -66,12 +66,15 @@ namespace GarreDex.Tests
             w.Link(start, 0, hello, 0);
             var ifNode = w.Node(IfNode.NODE_GUID, 2, 2);
             w.Link(hello, 0, ifNode, 0);
-            w.Link(w.Bool(true), 0, ifNode, 1);
+            var yes = w.Node(CastToBoolNode.NODE_GUID, 1, 1);
+            w.Link(w.Text("true"), 0, yes, 0);
+            w.Link(yes, 0, ifNode, 1);
             var three = w.Node(CastToIntNode.NODE_GUID, 1, 1);
             w.Link(w.Text("3"), 0, three, 0);
             var forNode = w.Node(ForNode.NODE_GUID, 5, 3);
             w.Link(ifNode, 0, forNode, 0);
-            var one = w.Float(1);
+            var one = w.Node(CastToFloatNode.NODE_GUID, 1, 1);
+            w.Link(w.Text("1"), 0, one, 0);
             w.Link(w.Int(1), 0, forNode, 1);
             w.Link(three, 0, forNode, 2);
             w.Link(forNode, 1, w.Debug(forNode, 2), 0);
@@ -333,7 +336,7 @@ namespace GarreDex.Tests
             var tree = Run(w).LocationNodeTree;
             var loopBack = tree.FindOutput(debug.Outputs[0].Identity);
 
-            tree.FindInput(ifNode.Inputs[0].Identity).TryConnectTo(loopBack);
+            Assert.False(tree.FindInput(ifNode.Inputs[0].Identity).TryConnectTo(loopBack));
             Assert.Equal(NodeTree.INVALID_GUID, loopBack.InputReference);
         }
 

@@ -333,6 +333,7 @@ namespace GarreDex.Nodes.IO
                 NodeFactory.VarType.Bool => OutputUtility.GetBool(output),
                 NodeFactory.VarType.Int => OutputUtility.GetInt(output) != 0,
                 NodeFactory.VarType.JsonValue => ((JsonOutput)output).BoolValue,
+                NodeFactory.VarType.String => bool.TryParse(OutputUtility.GetString(output), out bool b) && b,
                 _ => false,
             };
         }
@@ -349,6 +350,7 @@ namespace GarreDex.Nodes.IO
                 NodeFactory.VarType.Float => OutputUtility.GetFloat(output),
                 NodeFactory.VarType.Int => OutputUtility.GetInt(output),
                 NodeFactory.VarType.JsonValue => ((JsonOutput)output).FloatValue,
+                NodeFactory.VarType.String => float.TryParse(OutputUtility.GetString(output), NumberStyles.Float, CultureInfo.InvariantCulture, out float f) ? f : 0.0f,
                 _ => 0.0f,
             };
         }
@@ -663,6 +665,7 @@ namespace GarreDex.Nodes.IO
                         Debug.LogWarning($"looping flow is invalid!");
                         output.InputReference = inputRef;
                         OutputReference = outputRef;
+                        return false;
                     }
                 }
             }
@@ -671,8 +674,6 @@ namespace GarreDex.Nodes.IO
                 output.InputReference = InputGuid;
                 OutputReference = output.OutputGuid;
             }
-            // True is returned even when a looping flow link was rolled back, so callers cannot
-            // tell a refused loop from success by this result.
             return true;
         }
 
