@@ -139,8 +139,7 @@ namespace GarreDex.Nodes
             {
                 return;
             }
-            // Unconnected length falls back to 1800 seconds, not to m_Params.RecordLength.
-            int maxLength = m_RecordLengthInput.HasValidConnection() ? m_RecordLengthInput.GetInt() : 1800;
+            int maxLength = m_RecordLengthInput.HasValidConnection() ? m_RecordLengthInput.GetInt() : m_Params.RecordLength;
             // Looping recording at 44100 Hz; once the maximum length is reached the clip wraps and
             // overwrites its start.
             m_AudioClip = Microphone.Start(null, true, maxLength, 44100);

@@ -286,6 +286,23 @@ namespace GarreDex.Tests
         }
 
         [Fact]
+        public void RecordMicToWebRecordsTheSavedLengthWhenNoLengthIsConnected()
+        {
+            using var server = new TestHttpServer((request, body) => (200, System.Text.Encoding.UTF8.GetBytes(request.ContentLength64.ToString())));
+
+            var w = new Wbl();
+            var record = w.Node(RecordAudioToWeb.NODE_GUID, 5, 3, JsonConvert.SerializeObject(new RecordAudioToWeb.Params { MessageType = "POST", Url = server.Url, RecordLength = 1 }));
+            w.Link(w.Node(StartNode.NODE_GUID, 0, 1), 0, record, 0);
+            w.Link(w.Node(StartNode.NODE_GUID, 0, 1), 0, record, 2);
+            w.Link(record, 0, w.Debug(record, 2), 0);
+
+            Run(w);
+            StandInEngine.RunUntil(() => { Thread.Sleep(5); return Lines.Length == 1; }, 1000);
+            // One second of 16-bit mono at 44100 Hz, in a form with a WAV header.
+            Assert.InRange(long.Parse(Lines.Single()), 44100 * 2, 44100 * 2 + 1000);
+        }
+
+        [Fact]
         public void N8_GroupPatchesPassFlowAndValuesThrough()
         {
             var w = new Wbl();
