@@ -22,7 +22,7 @@ namespace HopperLauncher
 			var joinedArgs = string.Empty;
 			var args = Environment.GetCommandLineArgs();
 			if (args != null && args.Length > 1)
-				joinedArgs = string.Join(" ", args.Skip(1).Select(a => a.Contains(" ") ? $"\"{a}\"" : a));
+				joinedArgs = string.Join(" ", args.Skip(1));
 
 			// Try to forward our command-line args to any existing server (probe + send)
 			// ForwardToExistingServer sends the joinedArgs to the remote server.

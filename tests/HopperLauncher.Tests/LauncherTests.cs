@@ -129,7 +129,7 @@ namespace HopperLauncher.Tests
                 var second = System.Diagnostics.Process.Start("mono", $"\"{new Uri(typeof(Launcher).Assembly.CodeBase).LocalPath}\" \"file:///a b.vrml\"");
                 var forwarded = Receive(viewer);
                 Assert.Equal(Program.CMD_OPEN_VRML, forwarded.Command);
-                Assert.Equal("\"file:///a b.vrml\"", forwarded.Data);
+                Assert.Equal("file:///a b.vrml", forwarded.Data);
                 Assert.True(second.WaitForExit(20000));
             }
             WaitForLog("Portal Hopper disconnected", disconnects);
