@@ -169,6 +169,12 @@ namespace GarreDex.Tests
             Assert.Equal("Ada", loaded.ReadString("name"));
             Assert.Equal(7, loaded.ReadInt("size"));
             Assert.Equal(1.5f, loaded.ReadFloat("scale"));
+
+            // An entry of unknown type is typed and saved again without losing the entries after it.
+            File.WriteAllText(file, "{\"settings\":[{\"key\":\"old\",\"value\":\"4\",\"settingType\":0},{\"key\":\"name\",\"value\":\"Ada\",\"settingType\":1}]}");
+            new SettingsSystem().Load(file);
+            loaded.Load(file);
+            Assert.Equal((4, "Ada"), (loaded.ReadInt("old"), loaded.ReadString("name")));
         }
 
         [Fact] // C4

@@ -82,6 +82,7 @@ namespace GarreDex.Core.Settings
             string json = File.ReadAllText(m_Filepath);
             SettingsContainer container = JsonUtility.FromJson<SettingsContainer>(json);
 
+            bool saveAgain = false;
             foreach (Setting setting in container.settings)
             {
                 if (setting.settingType == SettingType.String)
@@ -112,12 +113,15 @@ namespace GarreDex.Core.Settings
                     continue;
                 }
 
-                // Entries of unknown type are guessed and the file is saved again with the type
-                // found, so the next load takes the typed path.
+                // Entries of unknown type are guessed and, once all are read, the file is saved
+                // again with the type found, so the next load takes the typed path.
                 Debug.LogWarning($"Unknown settingType detected while loading setting with key = {setting.key} and value = {setting.value}. Trying to parse and save with resulting settingType.");
                 m_ParameterSystem.TryParseAndWrite(setting.key, setting.value);
-                Save();
+                saveAgain = true;
             }
+
+            if (saveAgain)
+                Save();
         }
 
         /// <summary>
