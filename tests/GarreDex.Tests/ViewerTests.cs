@@ -237,6 +237,34 @@ namespace GarreDex.Tests
             Assert.True(RunUntil(() => Log.Split("Could not read the vrml " + home).Length == 3), Log);
         }
 
+        // C6 in the viewer: the physics engine's trigger calls are made by hand, as the stand-in has none.
+        [Fact]
+        public void SnapField_PinsAnEnteringObject_AndGivesBackItsKinematicStateWhenItLeaves()
+        {
+            PortalHopper.Program.BuildStartScene(new string[0]);
+            var zone = new GameObject("Zone");
+            zone.transform.position = new Vector3(1, 2, 3);
+            zone.AddComponent<TransformData>();
+            var snap = zone.AddComponent<SnapFieldData>();
+            snap.AfterDeserialization();
+            StandInEngine.RunFrames(5);
+
+            var box = new GameObject("Box");
+            box.AddComponent<ObjectIdentifierData>();
+            box.AddComponent<TransformData>();
+            box.AddComponent<VisualObjectData>();
+            var body = box.AddComponent<Rigidbody>();
+            body.isKinematic = true;
+            var collider = box.AddComponent<BoxCollider>();
+            void Trigger(string message) => typeof(SnapFieldData).GetMethod(message, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(snap, new object[] { collider });
+
+            Trigger("OnTriggerEnter");
+            AssertNear(new Vector3(1, 2, 3), box.transform.position);
+            StandInEngine.RunFrames(5);
+            Trigger("OnTriggerExit");
+            Assert.True(body.isKinematic);
+        }
+
         [Fact]
         public void V4_LampsLightsAndMonitor_SetTheirMaterials()
         {

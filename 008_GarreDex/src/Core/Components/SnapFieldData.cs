@@ -175,6 +175,7 @@ namespace GarreDex.Core.Components
             
             m_OccupyingObject = new OccupyingObject();
             m_OccupyingObject.ObjectData = objectData;
+            m_OccupyingObject.RigidbodyKinematicStateBeforeSnap = rigidbody.isKinematic;
             
             // The grab is released before the object is moved, so the hand or mouse does not pull
             // it straight back out.
@@ -364,8 +365,6 @@ namespace GarreDex.Core.Components
             var rigidbody = other.GetComponentInParent<Rigidbody>();
             if (visualObjectData != null)
             {
-                // Nothing shown in this file sets RigidbodyKinematicStateBeforeSnap, so an empty
-                // value falls back to a non-kinematic body.
                 if (m_OccupyingObject.RigidbodyKinematicStateBeforeSnap != null)
                 {
                     rigidbody.isKinematic = (bool)m_OccupyingObject.RigidbodyKinematicStateBeforeSnap;
