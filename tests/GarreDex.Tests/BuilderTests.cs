@@ -378,27 +378,56 @@ namespace Scripted
             Assert.Contains("= \"DoorScripts\", \"DoorScripts.csproj\", \"{" + nodeGuid + "}\"", File.ReadAllText(Path.Combine(scriptFolder, "DoorScripts.sln")));
         }
 
-        class RecordingCommand : Command
+        // Adds one to a shared count; undo takes off one for itself and one for each command it absorbed.
+        class CountingCommand : AggregateCommand
         {
+            public readonly int[] Count;
             public IReferenceProvider DoneWith;
+            int m_Steps = 1;
+
+            public CountingCommand(int[] count) => Count = count;
 
             public override bool Do(IReferenceProvider referenceProvider)
             {
                 DoneWith = referenceProvider;
+                Count[0]++;
+                return true;
+            }
+
+            public override bool Undo(IReferenceProvider referenceProvider)
+            {
+                Count[0] -= m_Steps;
+                return true;
+            }
+
+            public override bool TryCombine(IReferenceProvider referenceProvider, AggregateCommand command)
+            {
+                m_Steps++;
                 return true;
             }
         }
 
         [Fact]
-        public void C9_CommandExecute_RunsDoThroughCommandSystem()
+        public void C9_CommandExecute_RunsDoThroughCommandSystem_AndUndoRevertsEachStep()
         {
             StandInEngine.Reset();
             ReferenceProvider referenceProvider = BuilderScene(NewDir());
-            var command = new RecordingCommand();
+            var count = new int[1];
+            var first = new CountingCommand(count);
 
-            command.Execute();
+            first.Execute();
+            new CountingCommand(count).Execute();
+            first.MarkAsCompleted();
+            new CountingCommand(count).Execute();
 
-            Assert.Same(referenceProvider, command.DoneWith);
+            Assert.Same(referenceProvider, first.DoneWith);
+            Assert.Equal(3, count[0]);
+            var commandSystem = (CommandSystem)CommandSystemBase.Instance;
+            Assert.True(commandSystem.Undo());
+            Assert.Equal(2, count[0]);
+            Assert.True(commandSystem.Undo());
+            Assert.Equal(0, count[0]);
+            Assert.False(commandSystem.Undo());
         }
 
         [Fact]
