@@ -378,6 +378,30 @@ namespace Scripted
             Assert.Contains("= \"DoorScripts\", \"DoorScripts.csproj\", \"{" + nodeGuid + "}\"", File.ReadAllText(Path.Combine(scriptFolder, "DoorScripts.sln")));
         }
 
+        [Fact]
+        public void B6_AScriptThatDoesNotCompile_IsReportedAndGivesNoTypes()
+        {
+            StandInEngine.Reset();
+            ReferenceProvider referenceProvider = BuilderScene(NewDir());
+            var streams = new Dictionary<string, MemoryStream> { { "Broken.cs", new MemoryStream(Encoding.UTF8.GetBytes("class Broken { int x = \"no\"; }")) } };
+            var process = new LoadAssetFromMemoryStreamProcess("0b7e3c2a-2222-4c3b-a9e2-55b4b1b3c0de", streams, AssetTypes.Script, referenceProvider, null);
+            var log = new StringWriter();
+            TextWriter error = Console.Error;
+            Console.SetError(log);
+            try
+            {
+                Run(process);
+            }
+            finally
+            {
+                Console.SetError(error);
+            }
+
+            Assert.Equal(Process.ProcessStatus.Success, process.Status);
+            Assert.Contains("CS0029", log.ToString());
+            Assert.Empty(referenceProvider.RuntimeScriptingManager.GetAvailableRuntimeTypes(typeof(object)));
+        }
+
         // Adds one to a shared count; undo takes off one for itself and one for each command it absorbed.
         class CountingCommand : AggregateCommand
         {

@@ -88,7 +88,7 @@ namespace GarreDex.Core
         public IIconProvider IconProvider { get; }
         public IUIProgressScreen ProgressScreen { get; }
         public IUIAnimator UIAnimator { get; }
-        public IPopupSystem PopupSystem { get; }
+        public IPopupSystem PopupSystem { get; } = new PopupSystem();
         public IMenu MainMenu { get; }
         public ISubMenu SettingsMenu { get; }
         public ISubMenu WorldMenu { get; }
