@@ -23,8 +23,8 @@ namespace PortalHopper
     public static class Program
     {
         /// <summary>
-        /// PortalHopper [vrml path or url] [--frames N]: runs about 60 frames a second until the
-        /// viewer quits or N frames have run.
+        /// PortalHopper [vrml path or url] [--frames N]: runs about 60 frames a second, N frames
+        /// when given.
         /// </summary>
         public static void Main(string[] args)
         {
@@ -34,7 +34,7 @@ namespace PortalHopper
             StandInEngine.RunUntil(() =>
             {
                 Thread.Sleep(16);
-                return StandInEngine.QuitRequested;
+                return false;
             }, maxFrames);
         }
 

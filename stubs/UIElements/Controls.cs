@@ -41,13 +41,10 @@ namespace UnityEngine.UIElements
 
     public class Label : VisualElement
     {
-        public string text { get; set; }
     }
 
     public class Button : VisualElement
     {
-        public string text { get; set; }
-        public event Action clicked;
     }
 
     public enum ScrollViewMode { Vertical, Horizontal }

@@ -10,7 +10,6 @@ namespace UnityEngine.UIElements
     {
         public Color value;
         public StyleColor(Color v) { value = v; }
-        public static implicit operator StyleColor(Color v) => new StyleColor(v);
     }
 
     /// <summary>
@@ -52,13 +51,6 @@ namespace UnityEngine.UIElements
         // No style sheets are loaded, so no custom property resolves.
         public ICustomStyle customStyle => this;
         bool ICustomStyle.TryGetValue(CustomStyleProperty<Color> property, out Color value) { value = default; return false; }
-
-        public void Add(VisualElement child)
-        {
-            child.RemoveFromHierarchy();
-            child.parent = this;
-            m_Children.Add(child);
-        }
 
         public void Remove(VisualElement child)
         {

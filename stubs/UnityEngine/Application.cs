@@ -19,7 +19,6 @@ namespace UnityEngine
         // The language of the current UI culture.
         public static SystemLanguage systemLanguage =>
             Enum.TryParse(CultureInfo.CurrentUICulture.TwoLetterISOLanguageName == "iv" ? "English" : new CultureInfo(CultureInfo.CurrentUICulture.TwoLetterISOLanguageName).EnglishName, out SystemLanguage l) ? l : SystemLanguage.Unknown;
-        public static void Quit() => StandInEngine.QuitRequested = true;
         public static void OpenURL(string url) => Debug.Log("OpenURL: " + url);
     }
 }

@@ -49,11 +49,6 @@ namespace UnityEngine
         public Vector3 center { get; set; }
         public Vector3 size { get; set; } = Vector3.one;
     }
-    public class SphereCollider : Collider
-    {
-        public Vector3 center { get; set; }
-        public float radius { get; set; } = 0.5f;
-    }
     public class MeshCollider : Collider
     {
         public Mesh sharedMesh { get; set; }
@@ -64,7 +59,6 @@ namespace UnityEngine
     public class Collision
     {
         public Collider collider { get; internal set; }
-        public GameObject gameObject => collider?.gameObject;
         public Transform transform => collider?.transform;
     }
     public class Collision2D { }
@@ -125,7 +119,6 @@ namespace UnityEngine
         public bool loop { get; set; }
         public float time { get; set; }
         public float spatialBlend { get; set; }
-        public bool playOnAwake { get; set; } = true;
         public float minDistance { get; set; } = 1f;
         public float dopplerLevel { get; set; } = 1f;
         public void Play() => isPlaying = true;

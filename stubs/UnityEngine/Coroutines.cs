@@ -10,13 +10,12 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour m_Owner;
-        internal readonly IEnumerator m_Root;
         readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
         Func<bool> m_Wait;
         int m_LastFrame = -1;
         internal bool m_Done;
 
-        internal Coroutine(MonoBehaviour owner, IEnumerator routine) { m_Owner = owner; m_Root = routine; m_Stack.Push(routine); }
+        internal Coroutine(MonoBehaviour owner, IEnumerator routine) { m_Owner = owner; m_Stack.Push(routine); }
 
         // Runs the routine until its next yield; null and unknown yields wait one frame.
         internal void Step()
@@ -84,7 +83,6 @@ namespace UnityEngine
         readonly Func<bool> m_Ready;
         readonly Action m_Finish;
         bool m_Done;
-        Action<AsyncOperation> m_Completed;
 
         internal AsyncOperation(Func<bool> ready, Action finish)
         {
@@ -96,12 +94,6 @@ namespace UnityEngine
         public bool isDone { get { Poll(); return m_Done; } }
         public float progress { get; private set; }
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
-        public event Action<AsyncOperation> completed
-        {
-            add { if (m_Done) value(this); else m_Completed += value; }
-            remove => m_Completed -= value;
-        }
 
         internal void Poll()
         {
@@ -111,7 +103,6 @@ namespace UnityEngine
             progress = 1f;
             StandInEngine.s_Operations.Remove(this);
             m_Finish?.Invoke();
-            m_Completed?.Invoke(this);
         }
     }
 }

@@ -26,8 +26,6 @@ namespace UnityEngine
             if (inScene) SceneManager.MoveToScene(this, SceneManager.ActiveData);
         }
 
-        public GameObject gameObject => this;
-        public Scene scene => new Scene(transform.root.gameObject.m_Scene);
         public bool activeSelf => m_ActiveSelf;
         public bool activeInHierarchy => !m_Destroyed && m_ActiveSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
         public void SetActive(bool value)
@@ -55,8 +53,7 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var t in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-                    if (t != null && GetComponent(t) == null) AddComponent(t);
+                if (GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
             if (typeof(Transform).IsAssignableFrom(type))
             {
                 if (type.IsInstanceOfType(transform)) return transform;

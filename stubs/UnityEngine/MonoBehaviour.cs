@@ -50,12 +50,10 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine) => StandInEngine.Start(this, routine);
         public void StopCoroutine(Coroutine routine) => StandInEngine.s_Coroutines.ForEach(c => { if (ReferenceEquals(c, routine)) c.m_Done = true; });
-        public void StopCoroutine(IEnumerator routine) => StandInEngine.s_Coroutines.ForEach(c => { if (ReferenceEquals(c.m_Owner, this) && c.m_Root == routine) c.m_Done = true; });
         public void StopAllCoroutines() => StandInEngine.s_Coroutines.ForEach(c => { if (ReferenceEquals(c.m_Owner, this)) c.m_Done = true; });
 
         public void Invoke(string methodName, float time) => StandInEngine.s_Invokes.Add(new StandInEngine.Invocation { owner = this, method = methodName, at = Time.time + time, repeat = -1 });
         public void InvokeRepeating(string methodName, float time, float repeatRate) => StandInEngine.s_Invokes.Add(new StandInEngine.Invocation { owner = this, method = methodName, at = Time.time + time, repeat = repeatRate });
         public void CancelInvoke() => StandInEngine.s_Invokes.RemoveAll(i => ReferenceEquals(i.owner, this));
-        public void CancelInvoke(string methodName) => StandInEngine.s_Invokes.RemoveAll(i => ReferenceEquals(i.owner, this) && i.method == methodName);
     }
 }

@@ -10,7 +10,6 @@ namespace UnityEngine
     public static class StandInEngine
     {
         public const float DeltaTime = 1f / 60f;
-        public static bool QuitRequested { get; internal set; }
 
         internal static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
         internal static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
@@ -62,7 +61,6 @@ namespace UnityEngine
             s_Behaviours.Clear(); s_Coroutines.Clear(); s_Invokes.Clear(); s_ToDestroy.Clear(); s_Operations.Clear();
             SceneManager.Clear();
             Time.Reset();
-            QuitRequested = false;
         }
 
         internal static void DestroyNow(Object o)
@@ -110,11 +108,8 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Console.WriteLine(message);
-        public static void Log(object message, Object context) => Console.WriteLine(message);
         public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
-        public static void LogWarning(object message, Object context) => LogWarning(message);
         public static void LogError(object message) => Console.Error.WriteLine("Error: " + message);
-        public static void LogError(object message, Object context) => LogError(message);
         public static void LogException(Exception exception) => Console.Error.WriteLine("Exception: " + exception);
         public static void LogException(Exception exception, Object context) => LogException(exception);
     }

@@ -91,7 +91,6 @@ namespace UnityEngine.SceneManagement
             sceneLoaded?.Invoke(new Scene(data), mode);
         }
 
-        public static AsyncOperation UnloadSceneAsync(string sceneName) => UnloadSceneAsync(GetSceneByName(sceneName));
         public static AsyncOperation UnloadSceneAsync(Scene scene)
         {
             int frame = Time.frameCount;
