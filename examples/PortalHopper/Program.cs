@@ -31,11 +31,11 @@ namespace PortalHopper
             int frameIndex = Array.IndexOf(args, "--frames");
             int maxFrames = frameIndex < 0 ? int.MaxValue : int.Parse(args[frameIndex + 1]);
             BuildStartScene(frameIndex < 0 ? args : args.Where((arg, i) => i != frameIndex && i != frameIndex + 1).ToArray());
-            StandInEngine.RunUntil(() =>
+            for (int frame = 0; frame < maxFrames; frame++)
             {
                 Thread.Sleep(16);
-                return false;
-            }, maxFrames);
+                StandInEngine.Frame();
+            }
         }
 
         /// <summary>
