@@ -29,6 +29,7 @@ referenceProvider.OpenProject(projectPath);
 new GameObject("ObjectManager").AddComponent<ObjectManager>();
 new GameObject("SignalsManager").AddComponent<SignalsManager>();
 new GameObject("SkyboxManager").AddComponent<SkyboxManager>();
+new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
 
 void Run(Process process)
 {

@@ -8,6 +8,7 @@ using System.Text;
 using System.Xml;
 using CaldaLia.Processes;
 using GarreDex.AssetManagment;
+using GarreDex.AssetManagment.UnityBundle;
 using GarreDex.Core;
 using GarreDex.Core.AssetManagment;
 using GarreDex.Core.Commands;
@@ -236,6 +237,30 @@ namespace GarreDex.Tests
         }
 
         [Fact]
+        public void B1_NewLocation_LoadsWithTheBuildersProvider_AndSavesIntoItsOwnFolder()
+        {
+            StandInEngine.Reset();
+            string projectPath = NewDir();
+            ReferenceProvider referenceProvider = BuilderScene(projectPath);
+            Location location = LocationCreator.CreateNewLocation(projectPath, "Harbor");
+            File.WriteAllText(location.LogicPath, LogicFile());
+            string logic = File.ReadAllText(location.LogicPath);
+
+            var load = new LoadLocationProcess(referenceProvider, referenceProvider.LoadProcessHooks, location.LocationDataFile,
+                location.LocationFile, location.AssetExportListFile, location.LocationAssetArchiveFile, location.LogicPath);
+            Run(load);
+            Assert.Equal(Process.ProcessStatus.Success, load.Status);
+            Assert.Same(referenceProvider, UnityEngine.Object.FindAnyObjectByType<LogicRunner>().LocationNodeTree.ReferenceProvider);
+
+            location.SetLocationData(load.LocationDataResult);
+            LocationManager.ChangeCurrentLocation(location);
+            var save = new SaveLocationProcess(referenceProvider.SaveProcessHooks, location, location.LocationPath, referenceProvider, true);
+            Run(save);
+            Assert.Equal(Process.ProcessStatus.Success, save.Status);
+            Assert.Equal(logic, File.ReadAllText(location.LogicPath));
+        }
+
+        [Fact]
         public void B4_AssetImport_TurnsFilesIntoUnityObjects()
         {
             StandInEngine.Reset();
@@ -273,6 +298,18 @@ namespace GarreDex.Tests
             Assert.Equal(3, triangle.GetComponent<MeshFilter>().sharedMesh.vertices.Length);
             Assert.NotNull(triangle.GetComponent<MeshRenderer>());
 
+            // A bundle container: the manifest JSON and the bundle it names.
+            string bundleZip = Path.Combine(NewDir(), "crate.zip");
+            string crateId = Guid.NewGuid().ToString();
+            using (var zip = ZipFile.Open(bundleZip, ZipArchiveMode.Create))
+            {
+                using (var writer = new StreamWriter(zip.CreateEntry("manifest.json").Open())) writer.Write("{\"Entries\":[{\"guid\":\"" + crateId + "\",\"Name\":\"Crate\"}]}");
+                using (var stream = zip.CreateEntry("crate.bundle").Open()) stream.Write(new byte[] { 1, 2, 3 });
+            }
+            object bundle = null;
+            RunCoroutine(import.LoadUnityBundle(File.OpenRead(bundleZip), "crate", o => bundle = o));
+            Assert.Equal(new[] { crateId }, Assert.IsType<BundleAssetContainer>(bundle).GetAllObjectGuids());
+
             // A presentation goes through the converter program, one image a slide.
             string pptx = Path.Combine(NewDir(), "talk.pptx");
             using (var zip = ZipFile.Open(pptx, ZipArchiveMode.Create))
@@ -284,6 +321,25 @@ namespace GarreDex.Tests
             new GameObject("Host").AddComponent<ObjectManager>().StartCoroutine(import.CreateTempPowerPointImages(pptx, (list, output) => slides = list));
             Assert.True(StandInEngine.RunUntil(() => { System.Threading.Thread.Sleep(1); return slides != null; }, 5000));
             Assert.Equal(2, slides.Count);
+        }
+
+        [Fact]
+        public void B4_Material_GetsTheLoadedTextureAssetOfTheProject()
+        {
+            StandInEngine.Reset();
+            string projectPath = NewDir();
+            Guid imageId = AddImageAsset(projectPath);
+            ReferenceProvider referenceProvider = BuilderScene(projectPath);
+            Asset image = referenceProvider.AssetDatabase.Search(imageId);
+            image.Load();
+            Assert.True(StandInEngine.RunUntil(() => image.IsLoaded, 600));
+
+            string materialJson = JsonConvert.SerializeObject(new WBMaterial(new Material(Shader.Find("Standard")), MaterialHelper.SurfaceType.Opaque, imageId), JsonSerializationHelper.CreateJsonSerializerSettings());
+            var streams = new Dictionary<string, MemoryStream> { { "wood.json", new MemoryStream(Encoding.UTF8.GetBytes(materialJson)) } };
+            var load = new LoadAssetFromMemoryStreamProcess(Guid.NewGuid().ToString(), streams, AssetTypes.Material, referenceProvider, null);
+            Run(load);
+
+            Assert.Same(((TextureFrame)image.GetObject()).Texture, ((Material)load.LoadedObject).mainTexture);
         }
 
         [Fact]

@@ -33,8 +33,9 @@ namespace Scripts.Processes
 
         protected override IEnumerator ProcessFunc()
         {
-            string jsonString = File.ReadAllText(m_AssetExportListPath);
-            var assetExportList = JsonConvert.DeserializeObject<AssetExportList>(jsonString, JsonSerializationHelper.CreateJsonSerializerSettingsWithDataComponents(m_ReferenceProvider));
+            // Without the export list process (the load with assets runs before it) the list is read from disk
+            var assetExportList = m_LoadAssetExportListProcess != null ? m_LoadAssetExportListProcess.AssetExportList :
+                JsonConvert.DeserializeObject<AssetExportList>(File.ReadAllText(m_AssetExportListPath), JsonSerializationHelper.CreateJsonSerializerSettingsWithDataComponents(m_ReferenceProvider));
             foreach (var asset in assetExportList.Assets)
             {
                 if (asset.AssetType == AssetTypes.Script)

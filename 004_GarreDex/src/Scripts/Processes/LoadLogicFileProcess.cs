@@ -26,13 +26,19 @@ namespace Scripts.Processes
             {
                 // Create a runner on a new object in the scene
                 LogicRunner logicRunner = new GameObject("LogicRunner").AddComponent<LogicRunner>();
-                DeserializationReferenceProvider deserializationReferenceProvider = GameObject.FindFirstObjectByType<DeserializationReferenceProvider>();
+                // The builder's ReferenceProvider or the viewer's DeserializationReferenceProvider
+                IReferenceProvider referenceProvider = null;
+                GameObject referenceProviderObject = GameObject.Find("ReferenceProvider");
+                if (referenceProviderObject != null)
+                {
+                    referenceProvider = referenceProviderObject.GetComponent<IReferenceProvider>();
+                }
 
                 // Feed the files to the system
                 string[] json = new string[] { string.Empty };
                 try
                 {
-                    logicRunner.LoadLogicFileLocal(m_LogicFilePath, deserializationReferenceProvider, out json[0]);                    
+                    logicRunner.LoadLogicFileLocal(m_LogicFilePath, referenceProvider, out json[0]);                    
                     logicRunner.SetRunTree(true);
                 }
                 catch (Exception e)

@@ -260,11 +260,25 @@ namespace GarreDex.Core.AssetManagment
         {
             var material = wbMaterial.Material;
 
-            // When the referenced texture is missing, not loaded or of another type, the material
+            // When the referenced shallow texture is missing, not loaded or of another type, the material
             // is returned without a texture.
             if (!string.IsNullOrEmpty(wbMaterial.TextureAssetGuidAsString))
             {
-                // Needs shallow assets whenever a texture guid is set; without them this throws.
+                // Without shallow assets (the builder's load) the texture comes from the project's asset database.
+                if (m_ShallowAssets == null)
+                {
+                    var projectTextureAsset = m_ReferenceProvider.AssetDatabase.Search(wbMaterial.TextureAssetGuidAsString);
+                    if (projectTextureAsset != null && projectTextureAsset.IsLoaded)
+                    {
+                        ApplyTextureAssetToMaterial(material, projectTextureAsset);
+                    }
+                    else if (projectTextureAsset != null)
+                    {
+                        projectTextureAsset.OnAssetLoaded += (loadedAsset) => ApplyTextureAssetToMaterial(material, loadedAsset);
+                    }
+                    return material;
+                }
+
                 var textureAsset = m_ShallowAssets.Find(x => x.Guid == wbMaterial.TextureAssetGuidAsString);
                 if (textureAsset == null)
                 {

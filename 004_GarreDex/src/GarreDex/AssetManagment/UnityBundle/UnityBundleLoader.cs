@@ -13,14 +13,12 @@ namespace GarreDex.AssetManagment.UnityBundle
     {
         public static IEnumerator LoadAsset(Stream stream, string name, Action<object> onLoaded)
         {
-            // Disposing the archive also disposes the stream passed in, and onLoaded is never
-            // invoked.
+            // Disposing the archive also disposes the stream passed in.
             using (var archive = new ZipArchive(stream))
             {
-                foreach (var entry in archive.Entries)
-                {
-                }
-                yield break;
+                var container = new BundleAssetContainer();
+                yield return container.Initialize(archive);
+                onLoaded(container);
             }
         }
 

@@ -28,8 +28,8 @@ namespace GarreDex.Core.Processes
 
 		protected override IEnumerator ProcessFunc() 
 		{
-			// The location's logic file is copied as it is, replacing an older copy.
-			if (File.Exists(m_LogicFilePath))
+			// The location's logic file is copied as it is, replacing an older copy; saved into its own folder, it stays.
+			if (File.Exists(m_LogicFilePath) && Path.GetFullPath(m_LogicFilePath) != Path.GetFullPath(m_FilePath))
 			{
 				File.Copy(m_LogicFilePath, m_FilePath, true);
 			}
