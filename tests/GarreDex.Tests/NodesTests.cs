@@ -388,7 +388,7 @@ namespace GarreDex.Tests
         /// <summary>
         /// Writes a .wbl by hand: NodeFile JSON with node entries, their connectors and values.
         /// </summary>
-        private class Wbl
+        internal class Wbl
         {
             private readonly NodeFile m_File = new NodeFile
             {

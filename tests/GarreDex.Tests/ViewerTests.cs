@@ -173,6 +173,36 @@ namespace GarreDex.Tests
         }
 
         [Fact]
+        public void V2_PopupButtons_RunThePopupNodesOkAndCancelFlows()
+        {
+            PortalHopper.Program.BuildStartScene(new string[0]);
+            StandInEngine.Frame();
+            var w = new NodesTests.Wbl();
+            var start = w.Node(StartNode.NODE_GUID, 0, 1);
+            var popup = w.Node(PopupInfoNode.NODE_GUID, 3, 3);
+            w.Link(start, 0, popup, 0);
+            w.Link(w.Text("Question"), 0, popup, 1);
+            w.Link(w.Text("Go on?"), 0, popup, 2);
+            w.Link(popup, 1, w.Debug(w.Text("pressed Ok"), 0), 0);
+            w.Link(popup, 2, w.Debug(w.Text("pressed Cancel"), 0), 0);
+            var runner = new GameObject("LogicRunner").AddComponent<LogicRunner>();
+            runner.LoadLogicFileLocal(w.Save(), Object.FindAnyObjectByType<DeserializationReferenceProvider>(), out _);
+            runner.SetRunTree(true);
+            StandInEngine.Frame();
+            void Press(string button) => GameObject.Find("Question").transform.Find(button).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+
+            Press("Ok");
+            StandInEngine.Frame();
+            Assert.Contains("pressed Ok", Log);
+            Assert.Null(GameObject.Find("Question"));
+
+            runner.LocationNodeTree.NodeList.Values.OfType<PopupInfoNode>().Single().Inputs[0].RunAction();
+            Press("Cancel");
+            Assert.Contains("pressed Cancel", Log);
+            Assert.Equal(2, Log.Split("pressed Ok").Length);
+        }
+
+        [Fact]
         public void V3_SettingsRoom_ListsCreatesAndRejectsUsers_AndEntersTheWorld()
         {
             foreach (string folder in new[] { "Users", "Avatars" })

@@ -49,7 +49,7 @@ namespace CaldaLia.HopperCore
                 while (true)
                 {
                     var request = JsonConvert.DeserializeObject<Request>(Encoding.UTF8.GetString(Read(BitConverter.ToInt32(Read(4), 0))));
-                    if (request.Command == CMD_OPEN_VRML)
+                    if (request.Command == CMD_OPEN_VRML && !string.IsNullOrEmpty(request.Data))
                         m_UrlsToOpen.Enqueue(request.Data);
                 }
             }
