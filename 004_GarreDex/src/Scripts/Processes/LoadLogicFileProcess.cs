@@ -7,7 +7,6 @@ using GarreDex.Nodes;
 using GarreDex.Core;
 
 using GarreDex.Core.Plugins;
-using Scripts.Serialization;
 
 namespace Scripts.Processes
 {

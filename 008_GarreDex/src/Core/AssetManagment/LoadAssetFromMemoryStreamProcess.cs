@@ -268,11 +268,16 @@ namespace GarreDex.Core.AssetManagment
                 if (m_ShallowAssets == null)
                 {
                     var projectTextureAsset = m_ReferenceProvider.AssetDatabase.Search(wbMaterial.TextureAssetGuidAsString);
-                    if (projectTextureAsset != null && projectTextureAsset.IsLoaded)
+                    if (projectTextureAsset == null)
+                    {
+                        return material;
+                    }
+
+                    if (projectTextureAsset.IsLoaded)
                     {
                         ApplyTextureAssetToMaterial(material, projectTextureAsset);
                     }
-                    else if (projectTextureAsset != null)
+                    else
                     {
                         projectTextureAsset.OnAssetLoaded += (loadedAsset) => ApplyTextureAssetToMaterial(material, loadedAsset);
                     }
