@@ -26,6 +26,10 @@ string projectPath = Path.GetDirectoryName(Path.GetDirectoryName(locationPath));
 
 var referenceProvider = new GameObject("ReferenceProvider").AddComponent<ReferenceProvider>();
 referenceProvider.OpenProject(projectPath);
+// The builder loads its plug-ins once the project is open; the built-in one adds its assets.
+var builtInAssetsProvider = new DaltavioGarreDexPlugins.AssetManagment.BuiltInAssetsProvider();
+builtInAssetsProvider.SetReferenceProvider(referenceProvider);
+builtInAssetsProvider.Refresh();
 new GameObject("ObjectManager").AddComponent<ObjectManager>();
 new GameObject("SignalsManager").AddComponent<SignalsManager>();
 new GameObject("SkyboxManager").AddComponent<SkyboxManager>();

@@ -20,7 +20,8 @@ namespace UnityEngine
     }
 
     // Unity builds the project's Resources folders into the player; here they are the files of the
-    // Resources folder beside the program, and a text file loads as a TextAsset.
+    // Resources folder beside the program. A .mat file loads as a Material, as Unity imports it, and
+    // any other file as a TextAsset.
     public static class Resources
     {
         public static T Load<T>(string path) where T : Object => Load(path) as T;
@@ -28,7 +29,8 @@ namespace UnityEngine
         {
             var folder = System.IO.Path.Combine(AppContext.BaseDirectory, "Resources", System.IO.Path.GetDirectoryName(path));
             var file = System.IO.Directory.Exists(folder) ? System.IO.Directory.GetFiles(folder, System.IO.Path.GetFileName(path) + ".*").FirstOrDefault() : null;
-            return file == null ? null : new TextAsset(System.IO.File.ReadAllText(file));
+            if (file == null) return null;
+            return file.EndsWith(".mat") ? new Material((Shader)null) { name = System.IO.Path.GetFileName(path) } : new TextAsset(System.IO.File.ReadAllText(file));
         }
     }
 

@@ -9,6 +9,7 @@ using CaldaLia.Player;
 using CaldaLia.Rig;
 using CaldaLia.User;
 using CaldaLia.Utils;
+using CaldaLia.VRML;
 using GarreDex.Core.Components;
 using GarreDex.Core.Hopper;
 using GarreDex.Nodes;
@@ -122,6 +123,29 @@ namespace GarreDex.Tests
 
             HopperRoot.Get<PortalManager>().LoadPortal(Path.Combine(dir, "gone.vrml"));
             Assert.True(RunUntil(() => Log.Contains("Could not download " + dir + "/gone.zip")), Log);
+        }
+
+        [Fact]
+        public void V1_ANewLocation_OpensWithTheBuiltInDefaultSkybox()
+        {
+            string outDir = NewDir();
+            GarreDex.Core.Location location = GarreDex.Core.LocationCreator.CreateNewLocation(Path.Combine(NewDir(), "New"), "Pier");
+            var sample = Newtonsoft.Json.Linq.JArray.Parse(File.ReadAllText(Path.Combine(RepoRoot(), "examples", "Builder", "SampleLocation", "Locations", "Harbor", "Location.json")));
+            File.WriteAllText(location.LocationFile, new Newtonsoft.Json.Linq.JArray(sample.Single(e => (string)e["EntityIdentifier"] == "Lamp")).ToString());
+            Assert.Equal(0, Assembly.Load("Builder").EntryPoint.Invoke(null, new object[] { new[] { location.LocationPath, outDir, outDir } }));
+            // The builder's SkyboxManager set it; the viewer sets it again from the zip.
+            Assert.IsType<Material>(RenderSettings.skybox);
+            RenderSettings.skybox = null;
+            StandInEngine.Reset();
+
+            PortalHopper.Program.BuildStartScene(new string[0]);
+            Portal portal = VRMLFileHelper.ReadPortal(File.ReadAllText(Path.Combine(outDir, "Pier.vrml")));
+            CaldaLia.Processes.Process load = portal.Protocols[0].CreateLoadProcess(portal);
+            load.Start();
+            Assert.True(RunUntil(load.IsFinished), Log);
+            Assert.Equal(CaldaLia.Processes.Process.ProcessStatus.Success, load.Status);
+            Assert.IsType<Material>(RenderSettings.skybox);
+            Assert.NotNull(GameObject.Find("Lamp")?.GetComponent<LightData>());
         }
 
         [Fact]
