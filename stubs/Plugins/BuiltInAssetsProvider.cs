@@ -1,11 +1,11 @@
 // Stand-in for the builder's built-in assets plug-in, which can't be had: not its code. It serves
 // the assets that Resources/BuiltInAssets lists, as the viewer reads them, and loads each one's
 // object from the file of its id in that folder. They have no local file, so no archive packs them.
-using System.Collections;
 using GarreDex.Core;
 using GarreDex.Core.AssetManagment;
 using GarreDex.Core.Plugins;
 using Newtonsoft.Json;
+using Scripts.Processes;
 using UnityEngine;
 
 namespace DaltavioGarreDexPlugins.AssetManagment
@@ -19,18 +19,7 @@ namespace DaltavioGarreDexPlugins.AssetManagment
             AssetList builtInAssets = JsonConvert.DeserializeObject<AssetList>(Resources.Load<TextAsset>("BuiltInAssets/BuiltInAssets").text);
             foreach (AssetMetaData metaData in builtInAssets.m_Assets)
             {
-                ReferenceProvider.AssetDatabase.AddAsset(new Asset(this, metaData, null, loadAssetProcess: new LoadResourceProcess(metaData)));
-            }
-        }
-
-        class LoadResourceProcess : LoadAssetProcessBase
-        {
-            public LoadResourceProcess(AssetMetaData metaData) : base(metaData) { }
-
-            protected override IEnumerator ProcessFunc()
-            {
-                m_LoadedObject = Resources.Load("BuiltInAssets/" + m_Asset.MetaData.Id);
-                yield break;
+                ReferenceProvider.AssetDatabase.AddAsset(new Asset(this, metaData, null, loadAssetProcess: new LoadBuiltInAssetProcess(metaData)));
             }
         }
     }
