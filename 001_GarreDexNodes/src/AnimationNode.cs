@@ -92,9 +92,9 @@ namespace GarreDex.Nodes
 
         private void RunAction()
         {
-            // The value input has to be connected even in Trigger mode, where it is never read.
+            // The value input has to be connected only in SetValue mode; Trigger mode never reads it.
             var gObj = ObjectManager.Instance.GetObjectIdentifierData(Inputs[1].GetGameObjectId())?.gameObject;
-            if (gObj == null || !Inputs[2].HasValidConnection())
+            if (gObj == null || (m_ExtraData.Mode == ActionMode.SetValue && !Inputs[2].HasValidConnection()))
             {
                 Debug.LogError("AnimationNode: all inputs must be connected");
                 // Each failure logs and still runs the flow output, so the graph keeps going past
