@@ -37,6 +37,8 @@ namespace GarreDex.Nodes
 
     public ColorNode(NodeTree nodeTree, Guid nodeInstanceGuid) : base(nodeTree, nodeInstanceGuid)
     {
+      VariableMode = VarMode.editable;
+
       // New nodes start yellow, with a fresh output id and no connection.
       Initialize(nodeInstanceGuid, Color.yellow, Guid.NewGuid(), NodeTree.INVALID_GUID);
     }
