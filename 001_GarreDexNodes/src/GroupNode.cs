@@ -97,11 +97,11 @@ namespace GarreDex.Nodes
             extraDataString = extraDataString.Replace("OutputToInputRefs", "OutwardsPatches");
             extraDataString = extraDataString.Replace("InputToOutputRefs", "InwardsPatches");
 
-            // Plain text replace hits every "From"/"To" in the string, property names or values
-            // alike, so any stored name containing them is rewritten too.
-            extraDataString = extraDataString.Replace("From", "InternalConnector");
+            // Only the quoted "From"/"To" property keys followed by a colon are renamed, so stored
+            // values containing them are left as they are.
+            extraDataString = extraDataString.Replace("\"From\":", "\"InternalConnector\":");
             // The singular names produced here are what PatchConverter's legacy branch reads.
-            extraDataString = extraDataString.Replace("To", "ExternalConnector");
+            extraDataString = extraDataString.Replace("\"To\":", "\"ExternalConnector\":");
             extraDataString = extraDataString.Replace("GroupConnectorGuid", "GroupConnector");
             JsonSerializerSettings settings = JsonSerializationHelper.CreateSettingsWithoutConverters();
 
