@@ -115,9 +115,28 @@ public class HumanAvatarBuilderExample : MonoBehaviour
             {
                 humanName = boneMapping.bone.ToString(),
                 boneName = boneMapping.nameInSkeleton,
+                limit = new HumanLimit { useDefaultValues = true },
             });
         }
         return humanBones.ToArray();
+    }
+
+    private SkeletonBone[] GetSkeletonBones()
+    {
+        Transform[] transforms = GetComponentsInChildren<Transform>();
+        SkeletonBone[] skeletonBones = new SkeletonBone[transforms.Length];
+        for (int i = 0; i < transforms.Length; i++)
+        {
+            Transform t = transforms[i];
+            skeletonBones[i] = new SkeletonBone
+            {
+                name = t.name,
+                position = t.localPosition,
+                rotation = t.localRotation,
+                scale = t.localScale,
+            };
+        }
+        return skeletonBones;
     }
 
     void Start()
@@ -126,7 +145,7 @@ public class HumanAvatarBuilderExample : MonoBehaviour
         Avatar avatar = AvatarBuilder.BuildHumanAvatar(gameObject, new HumanDescription
         {
             human = GetHumanBones(),
-            skeleton = new SkeletonBone[] { },
+            skeleton = GetSkeletonBones(),
         });
         avatar.name = gameObject.name + "_NPC_Avatar";
         controller.avatar = avatar;

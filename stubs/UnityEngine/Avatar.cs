@@ -12,8 +12,9 @@ namespace UnityEngine
         RightRingProximal, RightRingIntermediate, RightRingDistal, RightLittleProximal, RightLittleIntermediate, RightLittleDistal, UpperChest
     }
 
-    public struct HumanBone { public string humanName, boneName; }
-    public struct SkeletonBone { }
+    public struct HumanLimit { public bool useDefaultValues; }
+    public struct HumanBone { public string humanName, boneName; public HumanLimit limit; }
+    public struct SkeletonBone { public string name; public Vector3 position; public Quaternion rotation; public Vector3 scale; }
     public struct HumanDescription { public HumanBone[] human; public SkeletonBone[] skeleton; }
     public class Avatar : Object { }
     public static class AvatarBuilder
