@@ -20,7 +20,7 @@ namespace GarreDex.Nodes.IO
             if (output is JsonOutput jsonOutput)
                 return jsonOutput.FloatValue;
             else
-                return (float)OutputUtility.DefaultReturn(output.Type);
+                return (float)OutputUtility.DefaultReturn(VarType.Float);
         }
 
         public static string GetString(OutputBase output)
@@ -32,7 +32,7 @@ namespace GarreDex.Nodes.IO
             if (output is JsonOutput jsonOutput)
                 return jsonOutput.StringValue;
             else
-                return (string)OutputUtility.DefaultReturn(output.Type);
+                return (string)OutputUtility.DefaultReturn(VarType.String);
         }
 
         public static bool GetBool(OutputBase output)
@@ -42,7 +42,7 @@ namespace GarreDex.Nodes.IO
             if (output is JsonOutput jsonOutput)
                 return jsonOutput.BoolValue;
             else
-                return (bool)OutputUtility.DefaultReturn(output.Type);
+                return (bool)OutputUtility.DefaultReturn(VarType.Bool);
         }
 
         public static int GetInt(OutputBase output)
@@ -52,7 +52,7 @@ namespace GarreDex.Nodes.IO
             if (output is JsonOutput jsonOutput)
                 return jsonOutput.IntValue;
             else
-                return (int)OutputUtility.DefaultReturn(output.Type);
+                return (int)OutputUtility.DefaultReturn(VarType.Int);
         }
 
         public static Vector2 GetVector2(OutputBase output)
@@ -62,7 +62,7 @@ namespace GarreDex.Nodes.IO
             if (output is JsonOutput jsonOutput)
                 return jsonOutput.Vector2Value;
             else 
-                return (Vector2)OutputUtility.DefaultReturn(output.Type);
+                return (Vector2)OutputUtility.DefaultReturn(VarType.Vector2);
         }
 
         public static Vector3 GetVector3(OutputBase output)
@@ -72,7 +72,7 @@ namespace GarreDex.Nodes.IO
             if (output is JsonOutput jsonOutput)
                 return jsonOutput.Vector3Value;
             else
-                return (Vector3)OutputUtility.DefaultReturn(output.Type);
+                return (Vector3)OutputUtility.DefaultReturn(VarType.Vector3);
         }
 
         public static Vector4 GetVector4(OutputBase output)
@@ -82,7 +82,7 @@ namespace GarreDex.Nodes.IO
             if (output is JsonOutput jsonOutput)
                 return jsonOutput.Vector4Value;
             else
-                return (Vector4)OutputUtility.DefaultReturn(output.Type);
+                return (Vector4)OutputUtility.DefaultReturn(VarType.Vector4);
         }
 
         /// <summary>
