@@ -90,8 +90,8 @@ namespace GarreDex.Nodes
             InputSignal signal = SignalsManager.Instance.GetValueByGuid(m_ExtraData.VarGuid) as InputSignal;
             if(signal != null)
             {
-                // Subscribed once per construction; SetExtraData changes the guid later without
-                // moving this subscription.
+                // Subscribed once per construction; SetExtraData moves this subscription when it
+                // changes the guid.
                 signal.OnValueChanged += OnValueChanged;
             }
             else
@@ -134,7 +134,11 @@ namespace GarreDex.Nodes
 
         public override void SetExtraData(string extraData)
         {
+            InputSignal oldSignal = SignalsManager.Instance.GetValueByGuid(m_ExtraData.VarGuid) as InputSignal;
+            if(oldSignal != null) oldSignal.OnValueChanged -= OnValueChanged;
             m_ExtraData = JsonConvert.DeserializeObject<ExtraData>(extraData);
+            InputSignal newSignal = SignalsManager.Instance.GetValueByGuid(m_ExtraData.VarGuid) as InputSignal;
+            if(newSignal != null) newSignal.OnValueChanged += OnValueChanged;
         }
     }
 }
