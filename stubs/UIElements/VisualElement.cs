@@ -99,6 +99,6 @@ namespace UnityEngine.UIElements
 
         public void CapturePointer(int pointerId) => m_CapturedPointer = pointerId;
         public bool HasPointerCapture(int pointerId) => m_CapturedPointer == pointerId;
-        public void ReleaseMouse() => m_CapturedPointer = -1;
+        public void ReleasePointer(int pointerId) { if (m_CapturedPointer == pointerId) m_CapturedPointer = -1; }
     }
 }

@@ -93,7 +93,7 @@ namespace GarreDex.Nodes.Manipulators
         {
             // The flag is cleared before release so no further move is treated as a drag.
             m_DraggingTitle = false;
-            target.ReleaseMouse();
+            target.ReleasePointer(m_PointerId);
             e.StopPropagation();
         }
 
