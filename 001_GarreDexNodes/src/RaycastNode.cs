@@ -170,18 +170,26 @@ namespace GarreDex.Nodes
             m_LastFrameCast = Time.frameCount;
 
             // Unconnected inputs fall back to the main camera's view ray, so Camera.main must
-            // exist.
-            Vector3 pos = Camera.main.transform.position;
-            Vector3 dir = Camera.main.transform.forward;
+            // exist in that case.
+            Vector3 pos;
+            Vector3 dir;
 
             if (m_RaycastPosition.HasValidConnection())
             {
                 pos = m_RaycastPosition.GetVector3();
             }
+            else
+            {
+                pos = Camera.main.transform.position;
+            }
 
             if (m_RaycastDirection.HasValidConnection())
             {
                 dir = m_RaycastDirection.GetVector3();
+            }
+            else
+            {
+                dir = Camera.main.transform.forward;
             }
 
 
