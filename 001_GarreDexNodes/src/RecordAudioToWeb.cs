@@ -54,6 +54,8 @@ namespace GarreDex.Nodes
         private string m_Result = "";
 
         private AudioClip m_AudioClip;
+        // Samples captured before the recording was stopped; -1 means the whole clip.
+        private int m_RecordedSamples = -1;
 
         public RecordAudioToWeb(NodeTree nodeTree, Guid nodeInstanceGuid)
             : base(nodeTree, nodeInstanceGuid, null, m_InputTypes, m_OutputTypes, VarMode.notAVariable)
@@ -129,6 +131,10 @@ namespace GarreDex.Nodes
         {
             // Null selects the default microphone; stopping keeps the recorded clip for a later
             // send.
+            if (Microphone.IsRecording(null))
+            {
+                m_RecordedSamples = Microphone.GetPosition(null);
+            }
             Microphone.End(null);
         }
 
@@ -140,9 +146,10 @@ namespace GarreDex.Nodes
                 return;
             }
             int maxLength = m_RecordLengthInput.HasValidConnection() ? m_RecordLengthInput.GetInt() : m_Params.RecordLength;
-            // Looping recording at 44100 Hz; once the maximum length is reached the clip wraps and
-            // overwrites its start.
-            m_AudioClip = Microphone.Start(null, true, maxLength, 44100);
+            // Recording at 44100 Hz; once the maximum length is reached the recording stops by
+            // itself.
+            m_RecordedSamples = -1;
+            m_AudioClip = Microphone.Start(null, false, maxLength, 44100);
         }
 
         private void SendWebRequest()
@@ -159,17 +166,18 @@ namespace GarreDex.Nodes
             {
                 // Sending stops an ongoing recording first so the clip is complete before
                 // conversion.
+                m_RecordedSamples = Microphone.GetPosition(null);
                 Microphone.End(null);
             }
 
-            if (m_AudioClip == null)
+            if (m_AudioClip == null || m_RecordedSamples == 0)
             {
                 // No error flow fires here; only the result text changes.
                 m_Result = "No audio recorded!";
                 return;
             }
 
-            byte[] wavData = AudioTool.ConvertToWav(m_AudioClip);
+            byte[] wavData = AudioTool.ConvertToWav(GetRecordedClip());
             if (wavData == null)
             {
                 return;
@@ -208,6 +216,19 @@ namespace GarreDex.Nodes
                 RunFlowOutput(status == ProcessStatus.Success ? m_SuccessFlowOut : m_ErrorFlowOut);
             };
             process.Start();
+        }
+
+        private AudioClip GetRecordedClip()
+        {
+            if (m_RecordedSamples < 0 || m_RecordedSamples >= m_AudioClip.samples)
+            {
+                return m_AudioClip;
+            }
+            float[] data = new float[m_RecordedSamples * m_AudioClip.channels];
+            m_AudioClip.GetData(data, 0);
+            AudioClip clip = AudioClip.Create(m_AudioClip.name, m_RecordedSamples, m_AudioClip.channels, m_AudioClip.frequency, false);
+            clip.SetData(data, 0);
+            return clip;
         }
 
         private static WWWForm GenerateWWWForm(byte[] audioData)

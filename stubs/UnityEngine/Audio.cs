@@ -75,5 +75,6 @@ namespace UnityEngine
         public static AudioClip Start(string deviceName, bool loop, int lengthSec, int frequency) => AudioClip.Create("Microphone", lengthSec * frequency, 1, frequency, false);
         public static void End(string deviceName) { }
         public static bool IsRecording(string deviceName) => false;
+        public static int GetPosition(string deviceName) => 0;
     }
 }
