@@ -76,13 +76,13 @@ namespace GarreDex.Nodes
     }
 
     /// <summary>
-    /// Math.Round accepts 0 to 15 places; outside that range it throws. Midpoints round to even,
+    /// Math.Round accepts 0 to 15 places; the count is clamped to that range. Midpoints round to even,
     /// and the float to double to float conversions can leave results like 2.675 at 2 places giving
     /// 2.67.
     /// </summary>
     float RoundWithDecimalPlaces(int nrOfDecimalPlaces)
     {
-      return((float)Math.Round((double)m_ValueInput.GetFloat(), nrOfDecimalPlaces));
+      return((float)Math.Round((double)m_ValueInput.GetFloat(), Math.Max(0, Math.Min(15, nrOfDecimalPlaces))));
     }
   }
 }
