@@ -177,6 +177,7 @@ namespace GarreDex.Nodes
                 // Play calls.
                 var rendererContainer = new GameObject("SkyboxVideoPlayer");
                 m_VideoPlayer = rendererContainer.AddComponent<VideoPlayer>();
+                m_VideoPlayer.renderMode = VideoRenderMode.RenderTexture;
             }
 
             //If this video player is already prepared or playing, don't let another play command run

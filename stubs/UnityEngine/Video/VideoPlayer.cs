@@ -2,6 +2,7 @@
 namespace UnityEngine.Video
 {
     public enum VideoSource { VideoClip, Url }
+    public enum VideoRenderMode { CameraFarPlane, RenderTexture }
 
     public class VideoClip : Object
     {
@@ -18,6 +19,7 @@ namespace UnityEngine.Video
         public VideoSource source { get; set; }
         public string url { get; set; }
         public VideoClip clip { get; set; }
+        public VideoRenderMode renderMode { get; set; }
         public RenderTexture targetTexture { get; set; }
         public bool playOnAwake { get; set; } = true;
         public bool isLooping { get; set; }
