@@ -140,12 +140,23 @@ namespace GarreDex.Nodes
         }
 
         /// <summary>
-        /// Replaces the target GUID and hand setting but does not rebind, so the existing
-        /// subscription stays on the previously bound signal.
+        /// Replaces the target GUID and hand setting and moves the subscription from the
+        /// previously bound signal to the new one.
         /// </summary>
         public override void SetExtraData(string extraData)
         {
+            TeleportSignal oldSignal = (m_ExtraData != null) ? SignalsManager.Instance.GetValueByGuid(m_ExtraData.VarGuid) as TeleportSignal : null;
+            if (oldSignal != null)
+            {
+                oldSignal.OnValueChanged -= OnValueChanged;
+            }
             m_ExtraData = JsonConvert.DeserializeObject<ExtraData>(extraData);
+            TeleportSignal newSignal = SignalsManager.Instance.GetValueByGuid(m_ExtraData.VarGuid) as TeleportSignal;
+            if (newSignal != null)
+            {
+                newSignal.OnValueChanged += OnValueChanged;
+            }
+            m_IsValid = newSignal != null;
         }
     }
 }
