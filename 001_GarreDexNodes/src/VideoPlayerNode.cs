@@ -188,6 +188,7 @@ public class VideoPlayerNode : NodeBase
 			videoScreenData.ChangeVideoUrl(m_VideoSourceData.VideoUrl);
 		}
 
+		m_DelayedPlay = true;
 		videoScreenData.Play();
 
 		Run();
@@ -199,6 +200,7 @@ public class VideoPlayerNode : NodeBase
 	private void Stop()
 	{
 		VideoScreenData videoScreenData = GetVideoData();
+		m_DelayedPlay = false;
 		videoScreenData?.Stop();
 	}
 
