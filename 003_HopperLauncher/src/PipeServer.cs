@@ -109,6 +109,12 @@ namespace HopperLauncher
             }
             finally
             {
+                if (serverStream == s_HopperStream)
+                {
+                    LogMessage("Portal Hopper disconnected");
+                    s_HopperStream = null;
+                    Launcher.Instance.NormalizeWindow();
+                }
                 try
                 {
                     // Disconnect only applies to a connected stream; Dispose always runs
@@ -178,9 +184,16 @@ namespace HopperLauncher
             var payload = System.Text.Encoding.UTF8.GetBytes(json);
             var lenBytes = BitConverter.GetBytes(payload.Length);
 
-            await s_HopperStream.WriteAsync(lenBytes, 0, lenBytes.Length);
-            await s_HopperStream.WriteAsync(payload, 0, payload.Length);
-            await s_HopperStream.FlushAsync();
+            try
+            {
+                await s_HopperStream.WriteAsync(lenBytes, 0, lenBytes.Length);
+                await s_HopperStream.WriteAsync(payload, 0, payload.Length);
+                await s_HopperStream.FlushAsync();
+            }
+            catch (Exception ex)
+            {
+                LogMessage($"SendRequestToHopper: write failed: {ex.Message}");
+            }
         }
 
         private void ProcessCommand(Data.Request request, NamedPipeServerStream serverStream, CancellationToken cancellationToken)
