@@ -41,15 +41,15 @@ public class AmbientAudioComponent : MonoBehaviour
 
         // An all-zero guid means no ambient audio: the clip is cleared rather than taken from the
         // lookup.
-        if(ambientAudioData.AssetGuidString == System.Guid.Empty.ToString())
+        if(assetGuidGuid == System.Guid.Empty)
         {
             m_AudioSource.clip = null;
         }
         else
         {
-            // If the lookup found nothing, asset is null and this line throws; a non-AudioClip
+            // If the lookup found nothing, the clip is cleared; a non-AudioClip
             // object leaves the clip null.
-            m_AudioSource.clip = asset.GetObject() as AudioClip;
+            m_AudioSource.clip = asset != null ? asset.GetObject() as AudioClip : null;
         }
 
         if (m_IsPlaying)
