@@ -200,8 +200,8 @@ namespace GarreDex.AssetManagment
         /// <returns></returns>
         public static IEnumerator ImportAudioFromMemoryStreamStatic(MemoryStream ms, Action<AudioClip> callback, string filename)
         {
-            // The audio request loader only reads from a URI, so the bytes are written to a fixed
-            // temp file per extension and loaded from there.
+            // The audio request loader only reads from a URI, so the bytes are written to a temp
+            // file with a unique name per import and loaded from there.
             string tempFilePath = "";
             AudioType audioType;
             // Extension checks are case insensitive; anything other than wav, mp3 or ogg logs an
@@ -226,8 +226,9 @@ namespace GarreDex.AssetManagment
                 Debug.LogError("Couldn't import audio file " + filename);
                 yield break;
             }
-            // Two imports of the same format running at the same time share one temp file name, so
-            // a second write can overwrite the first before it has been read.
+            // Each import gets its own temp file name, so imports running at the same time do not
+            // overwrite or delete each other's data.
+            tempFilePath = Path.Combine(Path.GetDirectoryName(tempFilePath), Path.GetFileNameWithoutExtension(tempFilePath) + "_" + Guid.NewGuid().ToString("N") + Path.GetExtension(tempFilePath));
             File.WriteAllBytes(tempFilePath, ms.ToArray());
             var uri = "file://" + tempFilePath;
             using (UnityWebRequest www = UnityWebRequestMultimedia.GetAudioClip(uri, audioType))
@@ -341,12 +342,17 @@ namespace GarreDex.AssetManagment
             {
                 var converterFilePath = Path.Combine(Application.streamingAssetsPath, POWER_POINT_CONVERTER_FILE_PATH);
                 // Output goes into a folder named after the presentation file, so two
-                // presentations with the same file name share, and mix, their PNG results.
+                // presentations with the same file name share one folder.
                 exportPath = Path.Combine(Application.temporaryCachePath, "Temp", Path.GetFileNameWithoutExtension(path));
 
                 if (!Directory.Exists(exportPath))
                 {
                     Directory.CreateDirectory(exportPath);
+                }
+
+                foreach (var oldImage in Directory.GetFiles(exportPath, "*.png"))
+                {
+                    File.Delete(oldImage);
                 }
 
                 // Both paths are wrapped in double quotes so that spaces inside them reach the
@@ -368,23 +374,30 @@ namespace GarreDex.AssetManagment
 
                 outputFilePath = Path.Combine(exportPath, "process_output.txt");
 
+                var outputBuilder = new StringBuilder();
+                var errorBuilder = new StringBuilder();
+                m_ConvertionProcess.OutputDataReceived += (s, e) => { if (e.Data != null) outputBuilder.AppendLine(e.Data); };
+                m_ConvertionProcess.ErrorDataReceived += (s, e) => { if (e.Data != null) errorBuilder.AppendLine(e.Data); };
+
                 // Runs on a thread pool thread rather than the Unity main thread, so the callback
                 // must only touch thread-safe state, as the flag setter here does.
                 m_ConvertionProcess.Exited += (obj, args) =>
                 {
-                    // Output is read only after exit; a converter that writes more than the pipe
-                    // buffer can block on its own output before exiting.
-                    var processOutput = m_ConvertionProcess.StandardOutput.ReadToEnd();
+                    // Output is read as it arrives; waiting here lets both streams finish draining.
+                    ((Process)obj).WaitForExit();
+                    var processOutput = outputBuilder.ToString();
 
                     File.WriteAllText(outputFilePath, processOutput);
-                    File.AppendAllText(outputFilePath, m_ConvertionProcess.StandardError.ReadToEnd());
+                    File.AppendAllText(outputFilePath, errorBuilder.ToString());
 
-                    // Every PNG in the export folder is returned, including any left there from an
-                    // earlier conversion of a file with the same name.
+                    // Every PNG in the export folder is returned; older ones were removed before
+                    // the conversion started.
                     resultCallback?.Invoke(Directory.GetFiles(exportPath, "*.png").ToList(), processOutput);
                 };
 
                 m_ConvertionProcess.Start();
+                m_ConvertionProcess.BeginOutputReadLine();
+                m_ConvertionProcess.BeginErrorReadLine();
             }
             catch (Exception ex)
             {
