@@ -74,6 +74,8 @@ namespace GarreDex.Core
             skybox.Load();
             // Waits without a time limit; if the asset never loads, the coroutine never ends.
             yield return new WaitUntil(() => skybox.IsLoaded);
+            if (!ReferenceEquals(skybox, m_SkyboxAsset))
+                yield break;
             Material? skyboxMat = skybox.GetObject() as Material;
             
             // If the loaded object isn't a Material, nothing changes and the id is not saved.
