@@ -4,6 +4,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.IO;
 using UnityEngine;
 using CaldaLia.Processes;
@@ -82,7 +83,7 @@ namespace Scripts.Processes
                 var curFullName = types[i].FullName;
                 if (jsonString.Contains(curFullName) && !jsonString.Contains(curFullName + "+Data"))
                 {
-                    jsonString = jsonString.Replace(curFullName, curFullName + "+Data");
+                    jsonString = Regex.Replace(jsonString, Regex.Escape(curFullName) + @"(?![\w+`])", m => curFullName + "+Data");
                 }
             }
 
