@@ -144,9 +144,12 @@ public class DLLGenerator
         foreach (var file in sourceFiles)
         {
             var fileName = Path.GetFileName(file);
-            // Roslyn may report a fuller or differently rooted path than the caller passed, so the
-            // match is by file name suffix; if nothing matches, the raw path is tried as the key.
-            var matchingKey = diagnosticsByFile.Keys.FirstOrDefault(k => k.EndsWith(fileName)) ?? file;
+            // Roslyn may report a fuller or differently rooted path than the caller passed, so an
+            // exact path is preferred and otherwise the match is by file name; if nothing matches,
+            // the raw path is tried as the key.
+            var matchingKey = diagnosticsByFile.ContainsKey(file)
+                ? file
+                : diagnosticsByFile.Keys.FirstOrDefault(k => Path.GetFileName(k) == fileName && !sourceFiles.Contains(k)) ?? file;
 
             if (diagnosticsByFile.TryGetValue(matchingKey, out var fileDiagnostics))
             {
@@ -164,8 +167,8 @@ public class DLLGenerator
             }
         }
         
-        // Leftover groups include the "Unknown" key for trees with no file path, and files that
-        // share a name suffix with an earlier match.
+        // Leftover groups include the "Unknown" key for trees with no file path, and trees whose
+        // path matched no listed source file.
         foreach (var fileDiagnostics in diagnosticsByFile)
         {
             Debug.LogError($"Issues in file: {Path.GetFileName(fileDiagnostics.Key)}");
