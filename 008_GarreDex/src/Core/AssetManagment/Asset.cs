@@ -77,6 +77,11 @@ namespace GarreDex.Core.AssetManagment
         public Asset(AssetMetaData metaData, IAssetsProvider assetsProvider = null, string localAssetPath = null, bool isLoaded=true, bool isDownloaded=true)
         {
             m_MetaData = metaData;            
+            m_Provider = assetsProvider;
+            m_LocalAssetPath = localAssetPath;
+            m_IsLoaded = isLoaded;
+            m_IsDownloaded = isDownloaded;
+            m_LoadProcess = new LoadAssetProcessBase(metaData);
         }
 
         public Asset(IAssetsProvider provider, AssetMetaData metaData, string localAssetPath, System.Action<Asset> deleteFunction = null, System.Action<Asset> openEditWindowFunction=null,
@@ -151,15 +156,33 @@ namespace GarreDex.Core.AssetManagment
                 return tcs.Task;
             }
 
-            Load();
             Action<Asset> onLoaded = null;
             onLoaded = (a) =>
             {
                 // Handler removes itself so the completion source is set only once.
                 a.OnAssetLoaded -= onLoaded;
-                tcs.SetResult(true);
+                tcs.TrySetResult(true);
             };
             OnAssetLoaded += onLoaded;
+
+            var process = m_LoadProcess;
+            if (process == null)
+            {
+                OnAssetLoaded -= onLoaded;
+                tcs.TrySetResult(false);
+                Load();
+                return tcs.Task;
+            }
+            process.onFinished += (s) =>
+            {
+                if (s != Process.ProcessStatus.Success)
+                {
+                    OnAssetLoaded -= onLoaded;
+                    tcs.TrySetResult(false);
+                }
+            };
+
+            Load();
 
             return tcs.Task;
         }
@@ -181,10 +204,15 @@ namespace GarreDex.Core.AssetManagment
             
             if(m_DownloadProcess == null)
                 return;
+
+            if (m_DownloadProcess.Status != Process.ProcessStatus.NotStarted)
+                return;
             
-            // The handler sets the downloaded flag on any finish status, not only on success.
+            // The handler sets the downloaded flag only on success.
             m_DownloadProcess.onFinished += (s) =>
             {
+                if (s != Process.ProcessStatus.Success)
+                    return;
                 m_IsDownloaded = true;
                 OnAssetDownloaded?.Invoke(this); 
             };
