@@ -79,7 +79,7 @@ namespace GarreDex.Core.AssetManagment
         public static bool CanBeInASlot(AssetTypes assetType)
         {
             // Throws for asset types that are not in m_SettingsByAssetType.
-            return HasSetting(AssetTypeSettings.Placable, m_SettingsByAssetType[assetType]);
+            return HasSetting(AssetTypeSettings.Slot, m_SettingsByAssetType[assetType]);
         }
 
         /// <summary>
