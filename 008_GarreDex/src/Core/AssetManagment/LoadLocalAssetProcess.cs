@@ -66,6 +66,11 @@ namespace GarreDex.Core.AssetManagment
 
           foreach (ZipArchiveEntry entry in archive.Entries)
           {
+            // Directory entries have an empty name and carry no content.
+            if (string.IsNullOrEmpty(entry.Name))
+            {
+              continue;
+            }
             using (Stream stream = entry.Open())
             {
               MemoryStream memoryStream = new MemoryStream();
@@ -73,9 +78,9 @@ namespace GarreDex.Core.AssetManagment
               // Reset the position of the MemoryStream to 0, so it can be read from the start.
               memoryStream.Position = 0;
 
-              // Keyed by entry name without its folder, so two entries with the same name in
-              // different folders throw on Add.
-              memoryStreams.Add(entry.Name, memoryStream);
+              // Keyed by entry name without its folder, so a later entry with the same name in
+              // a different folder replaces the earlier one.
+              memoryStreams[entry.Name] = memoryStream;
             }
           }
 
