@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Text;
 using UnityEngine;
 using CaldaLia.Processes;
 using Debug = UnityEngine.Debug;
@@ -91,11 +92,20 @@ namespace GarreDex.Core.AssetManagment.Processes
 
                 string outputFilePath = Path.Combine(logsFolderPath, OutputFileName);
 
+                var outputBuilder = new StringBuilder();
+                var errorBuilder = new StringBuilder();
+                convertionProcess.OutputDataReceived += (s, d) => { if (d.Data != null) lock (outputBuilder) outputBuilder.AppendLine(d.Data); };
+                convertionProcess.ErrorDataReceived += (s, d) => { if (d.Data != null) lock (errorBuilder) errorBuilder.AppendLine(d.Data); };
+
                 // Runs on a thread-pool thread, not the Unity main thread.
                 convertionProcess.Exited += (obj, a) =>
                 {
-                    string logs = convertionProcess.StandardOutput.ReadToEnd();
-                    string errors = convertionProcess.StandardError.ReadToEnd();
+                    // Waits until the redirected streams have been read to the end.
+                    convertionProcess.WaitForExit();
+                    string logs;
+                    string errors;
+                    lock (outputBuilder) logs = outputBuilder.ToString();
+                    lock (errorBuilder) errors = errorBuilder.ToString();
                     
                     Debug.Log(logs + "\n" + errors);
 
@@ -117,9 +127,12 @@ namespace GarreDex.Core.AssetManagment.Processes
                 // Set before Start so the handler cannot clear it before it is set.
                 m_IsCLConversionRunning = true;
                 convertionProcess.Start();
+                convertionProcess.BeginOutputReadLine();
+                convertionProcess.BeginErrorReadLine();
             }
             catch (Exception e)
             {
+                m_IsCLConversionRunning = false;
                 Debug.LogError($"An error occurred while converting file: " + e.Message + "\nPath: " + m_FilePath);
             }
         }
