@@ -121,8 +121,11 @@ namespace GarreDex.Core.Components
 
         public override void AfterDeserialization()
         {
-            // Guid.Parse throws on a missing or malformed asset guid.
-            SetAsset(Guid.Parse(AssetGuid));
+            // A missing or malformed asset guid leaves the clip unassigned.
+            if (Guid.TryParse(AssetGuid, out Guid assetId))
+            {
+                SetAsset(assetId);
+            }
             IsPlayingSignalConnector.Setup();
 
             // Seeds the last value so the first Update does not emit a spurious play state change.
