@@ -432,13 +432,11 @@ namespace GarreDex.Core.Components
                 m_ModelTop?.gameObject.SetActive(true);
                 m_ModelBottom?.gameObject.SetActive(true);
 
-                // SetModelTop and SetModelBottom are async and not awaited here, so the scale and
-                // offset calls that follow can run before the models are loaded; the offset call
-                // is skipped while either model is missing.
-                SetModelTop(m_Data.m_ModelTopAssetGuid);
-                SetModelBottom(m_Data.m_ModelBottomAssetGuid);
-                ChangeUserScaleFactorModelBottom(m_Data.m_UserScaleFactorModelBottom);
-                ChangeUserPositionOffsetModelBottom(m_Data.m_UserPositionOffsetModelBottom);
+                // SetModelTop and SetModelBottom are async, so the scale and offset are applied
+                // once both have finished; the offset call is skipped while either model is missing.
+                Task modelTopTask = SetModelTop(m_Data.m_ModelTopAssetGuid);
+                Task modelBottomTask = SetModelBottom(m_Data.m_ModelBottomAssetGuid);
+                _ = ApplyUserValuesModelBottomAfter(Task.WhenAll(modelTopTask, modelBottomTask));
                 ShowDimensionsGizmo(true);
             }
         }
@@ -854,10 +852,9 @@ namespace GarreDex.Core.Components
             SetText(m_Data.m_Text);
             SetImage(m_Data.m_ImageAssetGuid);
 
-            SetModelTop(m_Data.m_ModelTopAssetGuid);
-            SetModelBottom(m_Data.m_ModelBottomAssetGuid);
-            ChangeUserScaleFactorModelBottom(m_Data.m_UserScaleFactorModelBottom);
-            ChangeUserPositionOffsetModelBottom(m_Data.m_UserPositionOffsetModelBottom);
+            Task modelTopTask = SetModelTop(m_Data.m_ModelTopAssetGuid);
+            Task modelBottomTask = SetModelBottom(m_Data.m_ModelBottomAssetGuid);
+            _ = ApplyUserValuesModelBottomAfter(Task.WhenAll(modelTopTask, modelBottomTask));
         }
 
         public void SetClickedSound(Guid audioAssetId)
@@ -1025,15 +1022,14 @@ namespace GarreDex.Core.Components
             }
         }
 
-        public void SetModelTop(string guidString)
+        public Task SetModelTop(string guidString)
         {
             if (string.IsNullOrEmpty(guidString))
             {
-                SetModelTop(Guid.Empty);
-                return;
+                return SetModelTop(Guid.Empty);
             }
 
-            SetModelTop(Guid.Parse(guidString));
+            return SetModelTop(Guid.Parse(guidString));
         }
 
         public async Task SetModelBottom(Guid modelBottomAssetGuid)
@@ -1120,15 +1116,14 @@ namespace GarreDex.Core.Components
             m_ModelBottomLocalPosition = m_ModelBottom.localPosition;
         }
 
-        public void SetModelBottom(string guidString)
+        public Task SetModelBottom(string guidString)
         {
             if (string.IsNullOrEmpty(guidString))
             {
-                SetModelBottom(Guid.Empty);
-                return;
+                return SetModelBottom(Guid.Empty);
             }
 
-            SetModelBottom(Guid.Parse(guidString));
+            return SetModelBottom(Guid.Parse(guidString));
         }
 
         public void ChangeUserScaleFactorModelBottom(float scale)
@@ -1203,7 +1198,12 @@ namespace GarreDex.Core.Components
 
             // Rebuilding the bottom resets its scale and position, so the user scale and offset
             // are applied again afterwards.
-            SetModelBottom(m_Data.m_ModelBottomAssetGuid);
+            _ = ApplyUserValuesModelBottomAfter(SetModelBottom(m_Data.m_ModelBottomAssetGuid));
+        }
+
+        private async Task ApplyUserValuesModelBottomAfter(Task modelTask)
+        {
+            await modelTask;
             ChangeUserScaleFactorModelBottom(m_Data.m_UserScaleFactorModelBottom);
             ChangeUserPositionOffsetModelBottom(m_Data.m_UserPositionOffsetModelBottom);
         }
