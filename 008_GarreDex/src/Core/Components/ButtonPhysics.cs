@@ -437,10 +437,7 @@ namespace GarreDex.Core.Components
             // A toggled-on button keeps its clicked colour.
             if (m_PushMode == PushMode.Toggle)
             {
-                if (!m_IsToggled)
-                {
-                    m_ChangeIndicatingColor?.Invoke(ButtonData.IndicatingColor.Normal);
-                }
+                m_ChangeIndicatingColor?.Invoke(m_IsToggled ? ButtonData.IndicatingColor.Clicked : ButtonData.IndicatingColor.Normal);
             }
             else
             {
