@@ -68,11 +68,9 @@ namespace GarreDex.Core.Components
 
 			SetImages(list, 0);
 
-			// Throws if the stored guid string is not a valid guid, after the images were already
-			// set.
-			m_AssetGuid = Guid.Parse(m_Data.m_AssetGuidAsString);
-
-			RegisterAssetRefreshCallback(m_AssetGuid);
+			// Registers the refresh callback only if the stored guid string is a valid guid.
+			if (Guid.TryParse(m_Data.m_AssetGuidAsString, out m_AssetGuid))
+				RegisterAssetRefreshCallback(m_AssetGuid);
 
 			// Setup Signals
 			m_Data.m_AutoPlaySignalConnector.IncomingBoolActions -= SetAutoPlay;
@@ -171,9 +169,12 @@ namespace GarreDex.Core.Components
 		{
 			// Only autoplay with looping wraps: with 4 frames, index 3 goes to 0. Manual paging
 			// stops at the last frame.
+			if (m_TextureFrames == null || m_TextureFrames.Count == 0)
+				return;
+
 			if (m_Data.m_AutoPlay && IsLooping)
 			{
-				// Throws on an empty list and on a null list.
+				// The list is known to be non-empty here.
 				m_Index = (m_Index + 1) % m_TextureFrames.Count;
 			}
 			else
