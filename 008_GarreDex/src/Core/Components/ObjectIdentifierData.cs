@@ -199,6 +199,7 @@ namespace GarreDex.Core.Components
             // Only data that still holds legacy lists needs conversion.
             if (m_Data.m_ExposedChildPaths.Count == 0)
                 yield break;
+            m_Data.m_HasExposedChildrenLegacyHandlingSucceeded = false;
 
             VisualObjectData visualObject = null;
             // Polls once per frame until the visual component exists. This never ends if it is
@@ -237,6 +238,7 @@ namespace GarreDex.Core.Components
             }
 
             visualObject.HandleExposedChildrenLegacyCompability(exposedChildren);
+            m_Data.m_HasExposedChildrenLegacyHandlingSucceeded = true;
         }
 
         public class Data : DataBase
