@@ -202,7 +202,7 @@ namespace GarreDex.Core.Components
             visualObjectData?.StopFlyBackCoroutine();
             visualObjectData?.SetFlyBackOnCollision(false);
             
-            // m_Visual must exist here, because ShowVisualRenderers reads it without a null check.
+            // ShowVisualRenderers does nothing when no preview m_Visual exists yet.
             ShowVisualRenderers(false);
             if (m_AvoidExitDirectlyAfterSnapCoroutine != null)
             {
@@ -573,6 +573,8 @@ namespace GarreDex.Core.Components
         
         private void ShowVisualRenderers(bool show)
         {
+            if (m_Visual == null)
+                return;
             var renderers = m_Visual.GetComponentsInChildren<Renderer>();
             if (renderers != null && renderers.Length > 0)
             {
