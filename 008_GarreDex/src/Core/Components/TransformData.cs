@@ -97,12 +97,11 @@ namespace GarreDex.Core.Components
                     m_GameObject.transform.rotation.eulerAngles.y,
                     m_GameObject.transform.rotation.eulerAngles.z);
 
-                // Scale is saved as lossyScale but restored as localScale, so the two agree only
-                // when the parents are unscaled.
+                // Scale is saved as localScale and restored as localScale.
                 m_Scale = new float3(
-                    m_GameObject.transform.lossyScale.x,
-                    m_GameObject.transform.lossyScale.y,
-                    m_GameObject.transform.lossyScale.z);
+                    m_GameObject.transform.localScale.x,
+                    m_GameObject.transform.localScale.y,
+                    m_GameObject.transform.localScale.z);
             }
         }
 
@@ -182,15 +181,17 @@ namespace GarreDex.Core.Components
             Vector3 pos;
             if (this.transform.parent != null)
             {
-                 // The offset is subtracted in parent space, so this is exact only while the
-                 // object has no own rotation or scale.
+                 // The offset is subtracted in parent space, after applying the object's own
+                 // rotation and scale.
                  pos = transform.parent.InverseTransformPoint(position);
             }
             else
             {
                 pos = position;
             }
-            pos -= CenterOffset;
+            pos -= this.transform.parent != null
+                ? transform.parent.InverseTransformVector(transform.TransformVector(CenterOffset))
+                : transform.TransformVector(CenterOffset);
             this.transform.localPosition = pos;
         }
 
