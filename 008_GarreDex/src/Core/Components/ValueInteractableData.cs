@@ -169,7 +169,8 @@ namespace GarreDex.Core.Components
             // stored guid becomes null.
             if (id == Guid.Empty)
             {
-                if (Guid.TryParse(SubData.m_ObjectGuid, out Guid objectId))
+                if (SubData.m_ModelSource == ModelSources.Object &&
+                    Guid.TryParse(SubData.m_ObjectGuid, out Guid objectId))
                 {
                     ObjectIdentifierData objectInLocation =
                         ObjectManager.Instance.GetObjectIdentifierData(objectId);
@@ -178,7 +179,10 @@ namespace GarreDex.Core.Components
                         DisconnectLocationObjectHandle(objectInLocation);
                     }
                 }
-                m_Handle = null;
+                if (SubData.m_ModelSource == ModelSources.Object)
+                {
+                    m_Handle = null;
+                }
                 SubData.m_ObjectGuid = null;
                 errorMessage = null;
                 return;
@@ -557,11 +561,19 @@ namespace GarreDex.Core.Components
 
         private void ApplyModelRotation(Vector3 modelRotation)
         {
+            if (m_Handle == null)
+            {
+                return;
+            }
             m_Handle.localRotation = Quaternion.Euler(modelRotation);
         }
 
         private void ApplyModelScale(Vector3 modelScale)
         {
+            if (m_Handle == null)
+            {
+                return;
+            }
             m_Handle.localScale = modelScale;
         }
 
