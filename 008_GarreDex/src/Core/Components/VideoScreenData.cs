@@ -525,9 +525,9 @@ namespace GarreDex.Core.Components
 
             GenerateMesh(SubData.m_Width, m_HeightControlBar, SubData.m_IsDoubleSided, SubData.m_ScreenType, m_MeshFilterTimeline);
 
-            m_Timeline.transform.position = gameObject.transform.position + Vector3.down * m_HeightControlBar;
+            m_Timeline.transform.position = gameObject.transform.position - gameObject.transform.up * m_HeightControlBar;
             // A small forward offset keeps the bar from sharing a plane with the screen.
-            m_Timeline.transform.position += Vector3.forward * 0.001f;
+            m_Timeline.transform.position += gameObject.transform.forward * 0.001f;
         }
 
         private void ScaleTimeIndicator()
@@ -546,8 +546,8 @@ namespace GarreDex.Core.Components
 
             // Reset to the left start every time, then offset, so the position does not build up
             // across frames.
-            m_TimeIndicator.transform.position = gameObject.transform.position + Vector3.down * m_HeightControlBar;
-            m_TimeIndicator.transform.position += Vector3.right * SubData.m_Width * TIME_INDICATOR_RELATIVE_WIDTH;
+            m_TimeIndicator.transform.position = gameObject.transform.position - gameObject.transform.up * m_HeightControlBar;
+            m_TimeIndicator.transform.position += gameObject.transform.right * SubData.m_Width * TIME_INDICATOR_RELATIVE_WIDTH;
 
             // Before a frame is known the marker stays at the start.
             if (m_VideoPlayer.frame == -1 || m_VideoPlayer.frameCount == 0)
@@ -557,7 +557,7 @@ namespace GarreDex.Core.Components
             // Track length is the width less two marker widths: 2.0 wide gives 2.0 - 0.04 = 1.96,
             // so half way puts the marker 0.98 past its start.
             var timelinePos = SubData.m_Width - SubData.m_Width * TIME_INDICATOR_RELATIVE_WIDTH * 2f;
-            m_TimeIndicator.transform.position += Vector3.right * relativeCurrentPos * timelinePos;
+            m_TimeIndicator.transform.position += gameObject.transform.right * relativeCurrentPos * timelinePos;
         }
 
         private void OnLoopPointReached(VideoPlayer videoPlayer)
