@@ -2,6 +2,7 @@ using System.Collections;
 using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.XR.Interaction.Toolkit;
 using UnityEngine.XR.Interaction.Toolkit.Interactables;
 using UnityEngine.XR.Interaction.Toolkit.Locomotion.Teleportation;
 using GarreDex.Core.AssetManagment;
@@ -586,10 +587,12 @@ namespace GarreDex.Core.Components
                 interactable.snapToColliderVolume = true;
                 interactable.reinitializeDynamicAttachEverySingleGrab = true;
 
-                // Listeners are added on each call, so running this again on the same interactable
-                // adds duplicate handlers.
-                interactable.selectEntered.AddListener((evt) => OnSelectEntered());
-                interactable.selectExited.AddListener((evt) => OnSelectExited());
+                // Listeners are removed before being added, so running this again on the same
+                // interactable keeps a single handler.
+                interactable.selectEntered.RemoveListener(OnSelectEnteredEvent);
+                interactable.selectEntered.AddListener(OnSelectEnteredEvent);
+                interactable.selectExited.RemoveListener(OnSelectExitedEvent);
+                interactable.selectExited.AddListener(OnSelectExitedEvent);
             }
             else if (m_Data.m_ObjectType == VisualObjectTypes.SolidAndTeleport)
             {
@@ -602,6 +605,10 @@ namespace GarreDex.Core.Components
                 interactable.matchDirectionalInput = true;
             }
         }
+
+        private void OnSelectEnteredEvent(SelectEnterEventArgs evt) => OnSelectEntered();
+
+        private void OnSelectExitedEvent(SelectExitEventArgs evt) => OnSelectExited();
 
         public void OnSelectEntered()
         {
@@ -733,8 +740,12 @@ namespace GarreDex.Core.Components
                 return;
             }
 
-            // A new flight replaces the stored coroutine handle without stopping a previous one;
-            // the grab that preceded this release has already set the stop flag for it.
+            // A previous flight is stopped before the new one replaces the stored coroutine handle.
+            if (m_FlyBackCoroutine != null)
+            {
+                StopCoroutine(m_FlyBackCoroutine);
+                m_StopFlyBack = false;
+            }
             m_FlyBackCoroutine = StartCoroutine(FlyBackCoroutine());
         }
 
@@ -936,7 +947,7 @@ namespace GarreDex.Core.Components
             var visualObjectData = GetComponent<VisualObjectData>();
             visualObjectData.Copy<VisualObjectData>(gameObject);
 
-            foreach (Transform child in transform)
+            foreach (Transform child in transform.Cast<Transform>().ToList())
             {
                 var childIdentifierData = child.GetComponent<ObjectIdentifierData>();
                 if (childIdentifierData != null)
