@@ -69,9 +69,9 @@ namespace GarreDex.Core.ExposedChildren
         /// </summary>
         public static void AddExposedChildPath(Transform parent, List<ExposedChild> exposedChildren, List<int> indexPath)
         {
-            // A null or empty path is ignored. A path holding only the root becomes empty after
-            // trimming and refers to the parent itself.
-            if (indexPath == null || indexPath.Count <= 0)
+            // A null or empty path is ignored, as is a path holding only the root, which would
+            // refer to the parent itself.
+            if (indexPath == null || indexPath.Count <= 1)
             {
                 return;
             }
