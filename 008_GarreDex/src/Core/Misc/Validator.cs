@@ -9,7 +9,7 @@ namespace GarreDex.Core.Misc
     {
         public static bool IsValidEmail(string email)
         {
-            Regex regex = new Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$", RegexOptions.IgnoreCase);
+            Regex regex = new Regex(@"^([\w\.\-]+)@([\w\-]+)((\.[\w\-]+)*(\.(\w){2,}))$", RegexOptions.IgnoreCase);
 
             return !string.IsNullOrEmpty(email) && regex.IsMatch(email);
         }
