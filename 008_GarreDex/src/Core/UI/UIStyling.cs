@@ -140,10 +140,9 @@ namespace GarreDex.Core.UI
         Info = 1,
         Primary = 2,
         /// <summary>
-        /// Secondary is 3, the same bits as Info plus Primary, so testing a value with
-        /// HasFlag(Secondary) also matches those two set together.
+        /// Secondary is 4, a bit of its own, so HasFlag(Secondary) does not match Info or Primary.
         /// </summary>
-        Secondary = 3,
+        Secondary = 4,
         Confirm = 8,
         Warning = 16,
         Error = 32
