@@ -104,7 +104,7 @@ namespace Scripts.Serialization
             if (isRuntimeInstance)
             {
                 // Create runtime instance
-                var runtimeProxyInstance = m_ReferenceProvider.RuntimeScriptingManager.CreateRuntimeInstance(actualType);
+                var runtimeProxyInstance = m_ReferenceProvider.RuntimeScriptingManager.CreateRuntimeInstance(actualType, new object[0]);
                 newComponent = (DataComponentBase)m_ReferenceProvider.RuntimeScriptingManager.UnwrapRuntimeInstance(runtimeProxyInstance, typeof(DataComponentBase));
 
             }

@@ -26,7 +26,7 @@ namespace Scripts.Interfaces.References
         object AddRuntimeComponent(object targetObject, System.Type type);
         object GetRuntimeComponent(object targetObject, System.Type type);
         void ResetRuntimeScripting();
-        object CreateRuntimeInstance(System.Type type, object[] args = null);
+        object CreateRuntimeInstance(System.Type type, object[] args);
         /// <summary>
         /// Returns the runtime instance as the given type.
         /// </summary>

@@ -103,7 +103,7 @@ namespace Systems.Core.Scripts.RuntimeScripting
             m_AppDomain = new dotnow.AppDomain();
         }
 
-        public object CreateRuntimeInstance(Type type, object[] args = null)
+        public object CreateRuntimeInstance(Type type, object[] args)
         {
             return m_AppDomain.CreateInstance(type, args);
         }
