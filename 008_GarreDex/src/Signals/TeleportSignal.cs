@@ -13,6 +13,7 @@ namespace GarreDex.Signals
     {
         [JsonIgnore] private TeleportationProvider m_TeleportationProvider;
         [JsonIgnore] private IReferenceProvider m_ReferenceProvider;
+        [JsonIgnore] private TeleportRelay m_Relay;
 
         public override SignalTypes SignalType => SignalTypes.Teleport;
 
@@ -30,7 +31,8 @@ namespace GarreDex.Signals
             if (m_ReferenceProvider != null && m_ReferenceProvider.HopperReference != null 
                                             && m_ReferenceProvider.HopperReference.Rig != null)
             {
-                m_ReferenceProvider.HopperReference.Rig.RegisterTeleport(OnTeleportEnded);
+                m_Relay = new TeleportRelay(this, m_ReferenceProvider);
+                m_ReferenceProvider.HopperReference.Rig.RegisterTeleport(m_Relay.Forward);
             }
             else
             {
@@ -60,9 +62,37 @@ namespace GarreDex.Signals
         ~TeleportSignal()
         {
             if (m_ReferenceProvider != null && m_ReferenceProvider.HopperReference != null 
-                                            && m_ReferenceProvider.HopperReference.Rig != null)
+                                            && m_ReferenceProvider.HopperReference.Rig != null && m_Relay != null)
             {
-                m_ReferenceProvider.HopperReference.Rig.UnregisterTeleport(OnTeleportEnded);
+                m_ReferenceProvider.HopperReference.Rig.UnregisterTeleport(m_Relay.Forward);
+            }
+        }
+
+        /// <summary>
+        /// Holds the signal weakly so the rig does not keep it alive; removes itself once the signal is gone.
+        /// </summary>
+        private sealed class TeleportRelay
+        {
+            private readonly System.WeakReference<TeleportSignal> m_Signal;
+            private readonly IReferenceProvider m_Provider;
+
+            public TeleportRelay(TeleportSignal signal, IReferenceProvider provider)
+            {
+                m_Signal = new System.WeakReference<TeleportSignal>(signal);
+                m_Provider = provider;
+            }
+
+            public void Forward()
+            {
+                if (m_Signal.TryGetTarget(out TeleportSignal signal))
+                {
+                    signal.OnTeleportEnded();
+                }
+                else if (m_Provider != null && m_Provider.HopperReference != null
+                                            && m_Provider.HopperReference.Rig != null)
+                {
+                    m_Provider.HopperReference.Rig.UnregisterTeleport(Forward);
+                }
             }
         }
 
