@@ -66,14 +66,17 @@ namespace Scripts.Processes
             {
                 foreach (var entry in archive.Entries)
                 {
+                    // Directory entries have an empty name and carry no content.
+                    if (string.IsNullOrEmpty(entry.Name))
+                        continue;
                     using (var entryStream = entry.Open())
                     {
                         var memoryStream = new MemoryStream();
                         entryStream.CopyTo(memoryStream);
                         memoryStream.Position = 0;
-                        // Entries are keyed by file name without their folder, so two entries with
-                        // the same name in different folders make Add throw.
-                        fileMemoryStreams.Add(entry.Name, memoryStream);
+                        // Entries are keyed by file name without their folder, so a later entry
+                        // with the same name in a different folder replaces the earlier one.
+                        fileMemoryStreams[entry.Name] = memoryStream;
                     }
                 }
                 
@@ -186,12 +189,14 @@ namespace Scripts.Processes
                                 Dictionary<string, MemoryStream> memoryStreams = new Dictionary<string, MemoryStream>();
                                 foreach (var entry in session.Entries)
                                 {
+                                    if (string.IsNullOrEmpty(entry.Name))
+                                        continue;
                                     using (var entryStream = entry.Open())
                                     {
                                         var memoryStream = new MemoryStream();
                                         entryStream.CopyTo(memoryStream);
                                         memoryStream.Position = 0;
-                                        memoryStreams.Add(entry.Name, memoryStream);
+                                        memoryStreams[entry.Name] = memoryStream;
                                     }
                                 }
                                 LoadAssetFromMemoryStreamProcess loadAssetFromMemoryStreamProcess
