@@ -218,13 +218,19 @@ namespace GarreDex.Tests
             Assert.Equal(AssetTypes.Image, AssetTypeUtilities.GetAssetTypeByFileEnding(".PNG"));
             Assert.Equal(AssetTypes.Video, AssetTypeUtilities.GetAssetTypeByFileEnding("mp4"));
             Assert.True(AssetTypeUtilities.CanBePlaced(AssetTypes.Model3d));
+            Assert.True(AssetTypeUtilities.CanBeInASlot(AssetTypes.Button));
+            Assert.False(AssetTypeUtilities.CanBeInASlot(AssetTypes.Model3d));
         }
 
         [Fact] // C6
         public void DataComponentsAreSavedAndRestoredOntoANewObject()
         {
             StandInEngine.Reset();
+            var shelf = new GameObject("Shelf");
+            shelf.transform.localScale = new Vector3(2, 2, 2);
             var lamp = new GameObject("Lamp");
+            lamp.transform.SetParent(shelf.transform, false);
+            lamp.AddComponent<TransformData>().ChangeScale(new Vector3(1, 3, 1));
             var light = lamp.AddComponent<LightData>();
             light.ChangeColor(new Color(1f, 0.5f, 0.25f));
             light.ChangeRange(4f);
@@ -234,6 +240,7 @@ namespace GarreDex.Tests
             string json = JsonConvert.SerializeObject(lamp.GetComponents<DataComponentBase>().Select(c => c.GetData()).ToList(), settings);
 
             var copy = new GameObject("Copy");
+            copy.transform.SetParent(shelf.transform, false);
             foreach (var data in JsonConvert.DeserializeObject<List<DataComponentBase.DataBase>>(json, settings))
             {
                 var component = (DataComponentBase)copy.AddComponent(data.GetType().DeclaringType);
@@ -244,6 +251,8 @@ namespace GarreDex.Tests
             var restored = copy.GetComponentInChildren<Light>(true);
             Assert.Equal((new Color(1f, 0.5f, 0.25f), 4f, LightType.Spot), (restored.color, restored.range, restored.type));
             Assert.False(copy.activeSelf);
+            // The scale is kept as the object's own, not multiplied by the shelf's.
+            Assert.Equal(new Vector3(1, 3, 1), copy.transform.localScale);
         }
 
         [Fact] // C7

@@ -327,6 +327,45 @@ namespace GarreDex.Tests
         }
 
         [Fact]
+        public void LegacyGroupFileLoadsWithItsConnectorNamesUnchanged()
+        {
+            var w = new Wbl();
+            var group = w.Node(GroupNode.NODE_GUID, 0, 0);
+            var start = w.Node(StartNode.NODE_GUID, 0, 1);
+            var inner = w.Debug(w.Text("inside"), 0);
+            inner.GroupGuid = group.Identity;
+            Guid flowIn = Guid.NewGuid();
+            start.Outputs[0].ConnectionGuid = inner.Inputs[0].ConnectionGuid = flowIn;
+            // The old file form: one connector a side under "From"/"To" and a "...Guid" group connector.
+            w.Extra(group, JsonConvert.SerializeObject(new
+            {
+                InputToOutputRefs = new[] { new { From = inner.Inputs[0].Identity, To = start.Outputs[0].Identity, GroupConnectorGuid = flowIn, Type = NodeFactory.VarType.Flow } },
+                OutputToInputRefs = new object[0],
+                InputNames = new[] { "Total", "From here" },
+            }));
+
+            var runner = Run(w);
+            Assert.Equal(new[] { "inside" }, Lines);
+            Assert.Equal(new[] { "Total", "From here" }, ((GroupNode)runner.LocationNodeTree.FindNode(group.Identity)).GroupPatchSet.InputNames);
+        }
+
+        [Fact]
+        public void AValueOfAnotherTypeReadsAsTheDefault_AndRoundingKeepsItsPlacesInRange()
+        {
+            var w = new Wbl();
+            var number = w.Float(2.5f);
+            var flag = w.Bool(true);
+            var round = w.Node(RoundToFloatNode.NODE_GUID, 2, 1);
+            w.Link(number, 0, round, 0);
+            w.Link(w.Int(20), 0, round, 1);
+            var tree = Run(w).LocationNodeTree;
+
+            Assert.Equal("", OutputUtility.GetString(tree.FindOutput(flag.Outputs[0].Identity)));
+            Assert.Equal(0, OutputUtility.GetInt(tree.FindOutput(number.Outputs[0].Identity)));
+            Assert.Equal(2.5f, ((FloatOutput)tree.FindOutput(round.Outputs[0].Identity)).FloatValue);
+        }
+
+        [Fact]
         public void ObjectSetterWritesToTheObjectOnItsInput()
         {
             var stored = Register("Stored");

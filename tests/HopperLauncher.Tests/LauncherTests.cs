@@ -181,6 +181,20 @@ namespace HopperLauncher.Tests
                 }
             }
             WaitForLog("Portal Hopper disconnected", disconnects);
+
+            // A viewer that sends what is not JSON loses its registration with its connection.
+            disconnects = Count("Portal Hopper disconnected");
+            using (var viewer = Connect())
+            {
+                var registrations = Count("Received command: CMD_REGISTER_HOPPER");
+                Send(viewer, Program.CMD_REGISTER_HOPPER, null);
+                WaitForLog("Received command: CMD_REGISTER_HOPPER", registrations);
+                var payload = Encoding.UTF8.GetBytes("not json");
+                viewer.Write(BitConverter.GetBytes(payload.Length), 0, 4);
+                viewer.Write(payload, 0, payload.Length);
+                viewer.Flush();
+                WaitForLog("Portal Hopper disconnected", disconnects);
+            }
         }
 
         [Fact]
