@@ -83,7 +83,7 @@ namespace Scripts.Processes
                 var curFullName = types[i].FullName;
                 if (jsonString.Contains(curFullName) && !jsonString.Contains(curFullName + "+Data"))
                 {
-                    jsonString = Regex.Replace(jsonString, Regex.Escape(curFullName) + @"(?![\w+`])", m => curFullName + "+Data");
+                    jsonString = Regex.Replace(jsonString, Regex.Escape(curFullName) + @"(?![\w+`])", curFullName + "+Data");
                 }
             }
 

@@ -174,7 +174,6 @@ namespace GarreDex.Core.Components
 
 			if (m_Data.m_AutoPlay && IsLooping)
 			{
-				// The list is known to be non-empty here.
 				m_Index = (m_Index + 1) % m_TextureFrames.Count;
 			}
 			else

@@ -94,18 +94,16 @@ namespace GarreDex.Core.AssetManagment.Processes
 
                 var outputBuilder = new StringBuilder();
                 var errorBuilder = new StringBuilder();
-                convertionProcess.OutputDataReceived += (s, d) => { if (d.Data != null) lock (outputBuilder) outputBuilder.AppendLine(d.Data); };
-                convertionProcess.ErrorDataReceived += (s, d) => { if (d.Data != null) lock (errorBuilder) errorBuilder.AppendLine(d.Data); };
+                convertionProcess.OutputDataReceived += (s, d) => { if (d.Data != null) outputBuilder.AppendLine(d.Data); };
+                convertionProcess.ErrorDataReceived += (s, d) => { if (d.Data != null) errorBuilder.AppendLine(d.Data); };
 
                 // Runs on a thread-pool thread, not the Unity main thread.
                 convertionProcess.Exited += (obj, a) =>
                 {
                     // Waits until the redirected streams have been read to the end.
                     convertionProcess.WaitForExit();
-                    string logs;
-                    string errors;
-                    lock (outputBuilder) logs = outputBuilder.ToString();
-                    lock (errorBuilder) errors = errorBuilder.ToString();
+                    string logs = outputBuilder.ToString();
+                    string errors = errorBuilder.ToString();
                     
                     Debug.Log(logs + "\n" + errors);
 
