@@ -183,6 +183,12 @@ namespace GarreDex.Core.AssetManagment
             };
 
             Load();
+            // A load process that had already failed before this call does not finish again.
+            if (process.IsFinished() && !m_IsLoaded)
+            {
+                OnAssetLoaded -= onLoaded;
+                tcs.TrySetResult(false);
+            }
 
             return tcs.Task;
         }
