@@ -61,25 +61,10 @@ namespace Scripts.Processes
                 shallowAssets.Add(shallowAsset);
             }
             
-            Dictionary<string, MemoryStream> fileMemoryStreams = new Dictionary<string, MemoryStream>();
+            Dictionary<string, MemoryStream> fileMemoryStreams;
             using (ZipArchive archive = ZipFile.OpenRead(m_AssetArchivePath))
             {
-                foreach (var entry in archive.Entries)
-                {
-                    // Directory entries have an empty name and carry no content.
-                    if (string.IsNullOrEmpty(entry.Name))
-                        continue;
-                    using (var entryStream = entry.Open())
-                    {
-                        var memoryStream = new MemoryStream();
-                        entryStream.CopyTo(memoryStream);
-                        memoryStream.Position = 0;
-                        // Entries are keyed by file name without their folder, so a later entry
-                        // with the same name in a different folder replaces the earlier one.
-                        fileMemoryStreams[entry.Name] = memoryStream;
-                    }
-                }
-                
+                fileMemoryStreams = LoadLocalAssetProcess.GetEntriesAsMemoryStreams(archive);
             }
             
             string assetsFile = Resources.Load<TextAsset>("BuiltInAssets/BuiltInAssets").text;
@@ -186,19 +171,7 @@ namespace Scripts.Processes
                             }
                             else
                             {
-                                Dictionary<string, MemoryStream> memoryStreams = new Dictionary<string, MemoryStream>();
-                                foreach (var entry in session.Entries)
-                                {
-                                    if (string.IsNullOrEmpty(entry.Name))
-                                        continue;
-                                    using (var entryStream = entry.Open())
-                                    {
-                                        var memoryStream = new MemoryStream();
-                                        entryStream.CopyTo(memoryStream);
-                                        memoryStream.Position = 0;
-                                        memoryStreams[entry.Name] = memoryStream;
-                                    }
-                                }
+                                Dictionary<string, MemoryStream> memoryStreams = LoadLocalAssetProcess.GetEntriesAsMemoryStreams(session);
                                 LoadAssetFromMemoryStreamProcess loadAssetFromMemoryStreamProcess
                                         = new LoadAssetFromMemoryStreamProcess(shallowAsset.Guid, 
                                             memoryStreams, 

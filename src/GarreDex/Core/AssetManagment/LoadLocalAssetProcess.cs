@@ -41,6 +41,32 @@ namespace GarreDex.Core.AssetManagment
       return result;
     }
 
+    /// <summary>
+    /// Reads every file entry of the archive into memory, keyed by its name without its folder,
+    /// so a later entry with the same name in a different folder replaces the earlier one.
+    /// Directory entries have an empty name and carry no content, so they are skipped.
+    /// </summary>
+    public static Dictionary<string, MemoryStream> GetEntriesAsMemoryStreams(ZipArchive archive)
+    {
+      var memoryStreams = new Dictionary<string, MemoryStream>();
+      foreach (ZipArchiveEntry entry in archive.Entries)
+      {
+        if (string.IsNullOrEmpty(entry.Name))
+        {
+          continue;
+        }
+        using (Stream stream = entry.Open())
+        {
+          MemoryStream memoryStream = new MemoryStream();
+          stream.CopyTo(memoryStream);
+          // Reset the position of the MemoryStream to 0, so it can be read from the start.
+          memoryStream.Position = 0;
+          memoryStreams[entry.Name] = memoryStream;
+        }
+      }
+      return memoryStreams;
+    }
+
     protected override IEnumerator ProcessFunc()
     {
       // Script assets are a folder of sources; every other type is a zip archive.
@@ -62,27 +88,7 @@ namespace GarreDex.Core.AssetManagment
       {
         using (ZipArchive archive = ZipFile.OpenRead(m_Asset.LocalAssetPath))
         {
-          var memoryStreams = new Dictionary<string, MemoryStream>();
-
-          foreach (ZipArchiveEntry entry in archive.Entries)
-          {
-            // Directory entries have an empty name and carry no content.
-            if (string.IsNullOrEmpty(entry.Name))
-            {
-              continue;
-            }
-            using (Stream stream = entry.Open())
-            {
-              MemoryStream memoryStream = new MemoryStream();
-              stream.CopyTo(memoryStream);
-              // Reset the position of the MemoryStream to 0, so it can be read from the start.
-              memoryStream.Position = 0;
-
-              // Keyed by entry name without its folder, so a later entry with the same name in
-              // a different folder replaces the earlier one.
-              memoryStreams[entry.Name] = memoryStream;
-            }
-          }
+          var memoryStreams = GetEntriesAsMemoryStreams(archive);
 
           var loadProcess = new LoadAssetFromMemoryStreamProcess(
             m_Asset.MetaData.Id.ToString(),
