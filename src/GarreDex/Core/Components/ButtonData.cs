@@ -434,9 +434,7 @@ namespace GarreDex.Core.Components
 
                 // SetModelTop and SetModelBottom are async, so the scale and offset are applied
                 // once both have finished; the offset call is skipped while either model is missing.
-                Task modelTopTask = SetModelTop(m_Data.m_ModelTopAssetGuid);
-                Task modelBottomTask = SetModelBottom(m_Data.m_ModelBottomAssetGuid);
-                _ = ApplyUserValuesModelBottomAfter(Task.WhenAll(modelTopTask, modelBottomTask));
+                _ = ApplyUserValuesModelBottomAfter(Task.WhenAll(SetModelTop(m_Data.m_ModelTopAssetGuid), SetModelBottom(m_Data.m_ModelBottomAssetGuid)));
                 ShowDimensionsGizmo(true);
             }
         }
@@ -852,9 +850,7 @@ namespace GarreDex.Core.Components
             SetText(m_Data.m_Text);
             SetImage(m_Data.m_ImageAssetGuid);
 
-            Task modelTopTask = SetModelTop(m_Data.m_ModelTopAssetGuid);
-            Task modelBottomTask = SetModelBottom(m_Data.m_ModelBottomAssetGuid);
-            _ = ApplyUserValuesModelBottomAfter(Task.WhenAll(modelTopTask, modelBottomTask));
+            _ = ApplyUserValuesModelBottomAfter(Task.WhenAll(SetModelTop(m_Data.m_ModelTopAssetGuid), SetModelBottom(m_Data.m_ModelBottomAssetGuid)));
         }
 
         public void SetClickedSound(Guid audioAssetId)
