@@ -66,13 +66,7 @@ namespace HopperLauncher
                     // prefix.
                     if (requestJson == null)
                     {
-                        if (serverStream == s_HopperStream)
-                        {
-                            LogMessage("Portal Hopper disconnected");
-                            s_HopperStream = null;
-                            Launcher.Instance.NormalizeWindow();
-                        }
-                        break; // client closed
+                        break; // client closed; the finally block unregisters the viewer
                     }
 
                     // Malformed JSON throws here and ends this connection through the general
