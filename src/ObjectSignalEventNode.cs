@@ -89,6 +89,16 @@ public class ObjectSignalEventNode : NodeBase
 		return m_IsValid;
 	}
 
+	public override void DestroyNode()
+	{
+		var signal = SignalsManager.Instance.GetValueByGuid(m_VarGuid) as ObjectSignal;
+		if (signal != null)
+		{
+			signal.OnValueChanged -= OnValueChanged;
+		}
+		base.DestroyNode();
+	}
+
 	public void RunAction()
 	{
 		Run();

@@ -135,9 +135,13 @@ namespace GarreDex.Tests
             var changed = w.Node(StringSignalEventNode.NODE_GUID, 0, 3, greeting.IdAsString);
             w.Link(changed, 0, w.Debug(changed, 2), 0);
 
-            Run(w);
+            var runner = Run(w);
             Assert.Equal("hi", greeting.Value);
             Assert.Equal(new[] { "hi" }, Lines);
+
+            // A deleted event node leaves the signal, which then no longer holds or runs it.
+            runner.LocationNodeTree.NodeList.Values.OfType<StringSignalEventNode>().Single().DestroyNode();
+            Assert.Null(greeting.OnValueChanged);
         }
 
         [Fact]

@@ -101,6 +101,16 @@ namespace GarreDex.Nodes
             return m_IsValid;
         }
 
+        public override void DestroyNode()
+        {
+            var signal = GarreDex.Signals.SignalsManager.Instance.GetValueByGuid(m_VarGuid) as GarreDex.Signals.BoolSignal;
+            if (signal != null)
+            {
+                signal.OnValueChanged -= OnValueChanged;
+            }
+            base.DestroyNode();
+        }
+
         private void OnValueChanged(bool oldValue, bool newValue)
         {
             // Values are stored before the flow runs, so downstream nodes reading Old Value and

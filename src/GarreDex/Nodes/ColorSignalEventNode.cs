@@ -73,8 +73,7 @@ namespace GarreDex.Nodes
       var colorSignal = SignalsManager.Instance.GetValueByGuid(varGuid) as ColorSignal;
       if (colorSignal != null)
       {
-        // Subscribes without ever unsubscribing, so the signal keeps this node alive and calling
-        // it.
+        // DestroyNode unsubscribes again.
         colorSignal.OnValueChanged += OnValueChanged;
       } else
       {
@@ -89,6 +88,16 @@ namespace GarreDex.Nodes
       var colorSignal = SignalsManager.Instance.GetValueByGuid(m_VarGuid) as ColorSignal;
       m_IsValid = colorSignal != null;
       return m_IsValid;
+    }
+
+    public override void DestroyNode()
+    {
+      var signal = SignalsManager.Instance.GetValueByGuid(m_VarGuid) as ColorSignal;
+      if (signal != null)
+      {
+        signal.OnValueChanged -= OnValueChanged;
+      }
+      base.DestroyNode();
     }
 
     public void RunAction()

@@ -73,7 +73,7 @@ namespace GarreDex.Nodes
       var floatSignal = SignalsManager.Instance.GetValueByGuid(varGuid) as FloatSignal;
       if (floatSignal != null)
       {
-        // Subscribes without ever unsubscribing, so the signal keeps calling this node.
+        // DestroyNode unsubscribes again.
         floatSignal.OnValueChanged += OnValueChanged;
       }
       else
@@ -89,6 +89,16 @@ namespace GarreDex.Nodes
       var floatSignal = SignalsManager.Instance.GetValueByGuid(m_VarGuid) as FloatSignal;
       m_IsValid = floatSignal != null;
       return m_IsValid;
+    }
+
+    public override void DestroyNode()
+    {
+      var signal = SignalsManager.Instance.GetValueByGuid(m_VarGuid) as FloatSignal;
+      if (signal != null)
+      {
+        signal.OnValueChanged -= OnValueChanged;
+      }
+      base.DestroyNode();
     }
 
     public void RunAction()

@@ -111,6 +111,16 @@ namespace GarreDex.Nodes
             return m_IsValid;
         }
 
+        public override void DestroyNode()
+        {
+            var signal = SignalsManager.Instance.GetValueByGuid(m_ExtraData.VarGuid) as InputSignal;
+            if (signal != null)
+            {
+                signal.OnValueChanged -= OnValueChanged;
+            }
+            base.DestroyNode();
+        }
+
         /// <summary>
         /// Values are stored before Run so the old and new outputs are already current when the
         /// flow runs.

@@ -100,6 +100,16 @@ namespace GarreDex.Nodes
             return m_IsValid;
         }
 
+        public override void DestroyNode()
+        {
+            var signal = SignalsManager.Instance.GetValueByGuid(m_VarGuid) as StringSignal;
+            if (signal != null)
+            {
+                signal.OnValueChanged -= OnValueChanged;
+            }
+            base.DestroyNode();
+        }
+
         public void RunAction()
         {
             Run();

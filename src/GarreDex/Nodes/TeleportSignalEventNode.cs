@@ -66,8 +66,7 @@ namespace GarreDex.Nodes
             {
                 VarGuid = varGuid
             };
-            // Subscribes at construction; the handler is never removed here, so the signal keeps
-            // this node alive and firing.
+            // Subscribes at construction; DestroyNode removes the handler.
             BindCallbacks();
         }
 
@@ -115,6 +114,16 @@ namespace GarreDex.Nodes
             m_IsValid = signal != null;
 
             return m_IsValid;
+        }
+
+        public override void DestroyNode()
+        {
+            var signal = SignalsManager.Instance.GetValueByGuid(m_ExtraData.VarGuid) as TeleportSignal;
+            if (signal != null)
+            {
+                signal.OnValueChanged -= OnValueChanged;
+            }
+            base.DestroyNode();
         }
 
         /// <summary>

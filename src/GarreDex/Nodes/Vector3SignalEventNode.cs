@@ -135,8 +135,7 @@ namespace GarreDex.Nodes
             //====
             
             var signal = SignalsManager.Instance.GetValueByGuid( varGuid ) as Vector3Signal;
-            // The handler is attached here and never detached in this class, so the signal keeps a
-            // reference to this node.
+            // The handler is attached here and detached in DestroyNode.
             if ( signal != null )
             {
                 signal.OnValueChanged += OnValueChanged;
@@ -159,6 +158,16 @@ namespace GarreDex.Nodes
             var signal = SignalsManager.Instance.GetValueByGuid( m_VarGuid ) as Vector3Signal;
             m_IsValid = ( signal != null );
             return m_IsValid;
+        }
+
+        public override void DestroyNode()
+        {
+            var signal = SignalsManager.Instance.GetValueByGuid( m_VarGuid ) as Vector3Signal;
+            if ( signal != null )
+            {
+                signal.OnValueChanged -= OnValueChanged;
+            }
+            base.DestroyNode();
         }
 
         //======================================================================================

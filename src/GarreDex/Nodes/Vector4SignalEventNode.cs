@@ -127,7 +127,7 @@ namespace GarreDex.Nodes
             var signal = SignalsManager.Instance.GetValueByGuid( varGuid ) as Vector4Signal;
             if ( signal != null )
             {
-                // Subscribed for the node's lifetime; there is no unsubscribe in this class.
+                // Subscribed for the node's lifetime; DestroyNode unsubscribes.
                 signal.OnValueChanged += OnValueChanged;
             }
             else
@@ -146,6 +146,16 @@ namespace GarreDex.Nodes
             var signal = SignalsManager.Instance.GetValueByGuid( m_VarGuid ) as Vector4Signal;
             m_IsValid = ( signal != null );
             return m_IsValid;
+        }
+
+        public override void DestroyNode()
+        {
+            var signal = SignalsManager.Instance.GetValueByGuid( m_VarGuid ) as Vector4Signal;
+            if ( signal != null )
+            {
+                signal.OnValueChanged -= OnValueChanged;
+            }
+            base.DestroyNode();
         }
 
         //======================================================================================
