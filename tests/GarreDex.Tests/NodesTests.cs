@@ -282,11 +282,15 @@ namespace GarreDex.Tests
             w.Link(w.Text("ping"), 0, post, 2);
             w.Link(get, 1, w.Debug(get, 3), 0);
             w.Link(post, 1, w.Debug(post, 3), 0);
+            var badHeader = w.Node(WebRequestNode.NODE_GUID, 3, 4, JsonConvert.SerializeObject(new WebRequestNode.Params { MessageType = "GET", Url = url, JsonHeader = true }));
+            w.Link(post, 0, badHeader, 0);
+            w.Link(w.Text("{not json"), 0, badHeader, 1);
+            w.Link(badHeader, 2, w.Debug(w.Text("header refused"), 0), 0);
 
             Run(w);
             // The replies come in on other threads, so frames are run with a short pause between.
-            StandInEngine.RunUntil(() => { Thread.Sleep(5); return Lines.Length == 2; }, 1000);
-            Assert.Equal(new[] { "GET ", "POST ping" }, Lines.OrderBy(l => l));
+            StandInEngine.RunUntil(() => { Thread.Sleep(5); return Lines.Length == 3; }, 1000);
+            Assert.Equal(new[] { "GET ", "POST ping", "header refused" }, Lines.OrderBy(l => l, StringComparer.Ordinal));
         }
 
         [Fact]
@@ -299,11 +303,17 @@ namespace GarreDex.Tests
             w.Link(w.Node(StartNode.NODE_GUID, 0, 1), 0, record, 0);
             w.Link(w.Node(StartNode.NODE_GUID, 0, 1), 0, record, 2);
             w.Link(record, 0, w.Debug(record, 2), 0);
+            var badHeader = w.Node(RecordAudioToWeb.NODE_GUID, 5, 3, JsonConvert.SerializeObject(new RecordAudioToWeb.Params { MessageType = "POST", Url = server.Url, RecordLength = 1, JsonHeader = true }));
+            w.Link(w.Node(StartNode.NODE_GUID, 0, 1), 0, badHeader, 0);
+            w.Link(w.Node(StartNode.NODE_GUID, 0, 1), 0, badHeader, 2);
+            w.Link(w.Text("{not json"), 0, badHeader, 3);
+            w.Link(badHeader, 1, w.Debug(w.Text("header refused"), 0), 0);
 
             Run(w);
-            StandInEngine.RunUntil(() => { Thread.Sleep(5); return Lines.Length == 1; }, 1000);
+            StandInEngine.RunUntil(() => { Thread.Sleep(5); return Lines.Length == 2; }, 1000);
+            Assert.Contains("header refused", Lines);
             // One second of 16-bit mono at 44100 Hz, in a form with a WAV header.
-            Assert.InRange(long.Parse(Lines.Single()), 44100 * 2, 44100 * 2 + 1000);
+            Assert.InRange(long.Parse(Lines.Single(l => l != "header refused")), 44100 * 2, 44100 * 2 + 1000);
         }
 
         [Fact]

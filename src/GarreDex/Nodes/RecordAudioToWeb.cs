@@ -190,7 +190,18 @@ namespace GarreDex.Nodes
             if (m_Params.JsonHeader)
             {
                 if (m_HeaderInput.HasValidConnection())
-                    header = WebRequestNode.CreateHeaderFromJson(m_HeaderInput.GetString());
+                {
+                    try
+                    {
+                        header = WebRequestNode.CreateHeaderFromJson(m_HeaderInput.GetString());
+                    }
+                    catch (JsonException e)
+                    {
+                        m_Result = "invalid header JSON!! (" + e.Message + ")";
+                        RunFlowOutput(m_ErrorFlowOut);
+                        return;
+                    }
+                }
             }
             else
             {

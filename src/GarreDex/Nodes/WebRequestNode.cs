@@ -170,7 +170,19 @@ namespace GarreDex.Nodes
             if (m_Params.JsonHeader)
             {
                 if (m_HeaderInput.HasValidConnection())
-                    header = CreateHeaderFromJson(m_HeaderInput.GetString());
+                {
+                    try
+                    {
+                        header = CreateHeaderFromJson(m_HeaderInput.GetString());
+                    }
+                    catch (JsonException e)
+                    {
+                        // Header text that is not JSON fires the error flow, as an invalid URL does.
+                        m_Result = "invalid header JSON!! (" + e.Message + ")";
+                        RunFlowOutput(m_ErrorFlowOut);
+                        return;
+                    }
+                }
             }
             else
             {
@@ -202,7 +214,7 @@ namespace GarreDex.Nodes
 
         public static Dictionary<string, string> CreateHeaderFromJson(string headerJson)
         {
-            // Invalid JSON throws from here; the callers do not catch it.
+            // Invalid JSON throws from here.
             HeaderData headerData = JsonConvert.DeserializeObject<HeaderData>(headerJson);
 
             Dictionary<string, string> result = new();
