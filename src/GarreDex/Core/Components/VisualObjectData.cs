@@ -956,7 +956,7 @@ namespace GarreDex.Core.Components
                     if (childParentString == identifierData.GuidString)
                     {
                         // Children not reparented here are destroyed along with this object.
-                        childIdentifierData.transform.parent = gameObject.transform.parent;
+                        childIdentifierData.transform.parent = gameObject.transform;
                     }
                 }
             }
