@@ -518,7 +518,7 @@ namespace GarreDex.Core.Components.Generated {
 			}
 		}
 
-		public virtual void OnAnimatorIK() {
+		public virtual void OnAnimatorIK(int layerIndex) {
 			if (global::GarreDex.Core.Components.DataComponentBase.LoadShallowAssets == false)
 				return;
 
@@ -533,7 +533,7 @@ namespace GarreDex.Core.Components.Generated {
 			}
 			m_OnAnimatorIKIsCallFromInstance = true;
 			try { 
-				clrTarget_OnAnimatorIK161.Invoke(instance, new object[]{});
+				clrTarget_OnAnimatorIK161.Invoke(instance, new object[]{layerIndex});
 			} finally {
 				m_OnAnimatorIKIsCallFromInstance = false;
 			}
