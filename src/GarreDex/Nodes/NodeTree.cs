@@ -101,7 +101,7 @@ namespace GarreDex.Nodes
                     return;
 
                 // The new value is different from the stored one.
-                if (!this.value.Equals(newValue))
+                if (!Equals(this.value, newValue))
                 {
                     this.value = newValue;
                     this.onValueChanged?.Invoke(this);
